@@ -1,0 +1,7 @@
+namespace SAML;
+
+public enum BindingMethod
+{
+    REDIRECT,
+    POST
+}
