@@ -81,6 +81,18 @@ internal partial class SamlCookie : Cookie
         }
     }
 
+    private SamlCookie(string token, string email, int idp, DateTimeOffset validUntil, DateTimeOffset xValidUntil,
+        int generation, string value, CookieOptions? options)
+        : base("SAMLTOKEN", value, options)
+    {
+        this.token = token;
+        this.email = email;
+        idpIndex = idp;
+        this.validUntil = validUntil;
+        this.xValidUntil = xValidUntil;
+        this.generation = generation;
+    }
+
     public SamlCookie(string token, string email, int idp, DateTimeOffset validUntil, DateTimeOffset xValidUntil,
         int generation, CookieOptions? options = null)
         : this(token, email, idp, validUntil, xValidUntil, generation, "", options)

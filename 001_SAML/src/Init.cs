@@ -171,7 +171,7 @@ namespace SAML
                         Serilog.Log.Information("Triggering LISTSERV restart.");
                         // This is sent last, after all writes, because the server stops on this
                         // command.
-                        tcpguiPM.SendTcpguiWMOneshot("STOP REBOOT");
+                        tcpguiPM.SendTcpguiWMOneshot(["STOP REBOOT"]);
                     }
                     else if (restartRequired)
                     {

@@ -3,11 +3,14 @@ namespace SAML;
 internal enum InitAction
 {
     INIT,
+    INITAUTO,
     ADDUSER,
     UPDATE,
     UPDATE_JS,
     UPDATE_SSO,
     RESET,
     REVERT,
+    REFRESH,
+    REFRESHAUTO,
     IGNORE
 }

@@ -5,7 +5,6 @@ using Kotlin;
 using Microsoft.AspNetCore.Http.Features;
 using SAML.Protocol.Proxy;
 using Seriously.Attributes;
-using static Seriously.SAML2;
 
 namespace SAML;
 

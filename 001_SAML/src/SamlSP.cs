@@ -39,7 +39,7 @@ internal class SamlSP
             // key.
             if (debugSignInXml)
             {
-                _ = msg.Sign(certificateService.SigningKey);
+                msg.Sign(certificateService.SigningKey);
                 return msg.UrlEncode(SamlHttpMessageKind.SamlRequest);
             }
             return msg.UrlEncode(SamlHttpMessageKind.SamlRequest, certificateService.SigningKey);
@@ -66,7 +66,7 @@ internal class SamlSP
         // Non-short-circuit & on two bools gives the same result as &&.
         if (wantSigned & signInXml)
         {
-            _ = msg.Sign(certificateService.SigningKey);
+            msg.Sign(certificateService.SigningKey);
             return (msg.Base64Encode(), null, null);
         }
         return msg.SimpleSign(SamlHttpMessageKind.SamlRequest, wantSigned ? certificateService.SigningKey : null);

@@ -11,7 +11,7 @@ using System.Text.Json;
 internal sealed class SsoTcpguiClient : TcpguiClient
 {
     public SsoTcpguiClient(SamlConfig config, SsoUser ssoUser) :
-        base(config.TcpguiHost, config.TcpguiPort, ssoUser.Email, ssoUser.Password, config, debug: false, sso: true)
+        base(config.TcpguiHost, config.TcpguiPort, ssoUser.Email, ssoUser.Password, config, isPm: false, use1c: true)
     {
     }
 }

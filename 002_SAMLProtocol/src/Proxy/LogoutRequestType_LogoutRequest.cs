@@ -48,12 +48,12 @@ public class LogoutRequestType_LogoutRequest : RequestAbstractType
     /// <summary>
     /// Instantiates a new instance of this type that is bound to the created XML element.
     /// </summary>
-    public LogoutRequestType_LogoutRequest(XmlDocument doc) : this(carrier: doc.CreateElement(prefix: "samlp", localName: "LogoutRequest", namespaceUri: "urn:oasis:names:tc:SAML:2.0:protocol"))
+    public LogoutRequestType_LogoutRequest(XmlDocument doc) : this(carrier: doc.CreateElement(prefix: "samlp", localName: "LogoutRequest", namespaceURI: "urn:oasis:names:tc:SAML:2.0:protocol"))
     {
         // The prefixes are declared on the root so that the samlp and saml prefixes of appended
         // children resolve in the serialized output.
-        Carrier_.SetAttribute(localName: "xmlns:samlp", value: "urn:oasis:names:tc:SAML:2.0:protocol");
-        Carrier_.SetAttribute(localName: "xmlns:saml", value: "urn:oasis:names:tc:SAML:2.0:assertion");
+        Carrier_.SetAttribute(name: "xmlns:samlp", value: "urn:oasis:names:tc:SAML:2.0:protocol");
+        Carrier_.SetAttribute(name: "xmlns:saml", value: "urn:oasis:names:tc:SAML:2.0:assertion");
     }
 
     /// <summary>
@@ -65,7 +65,7 @@ public class LogoutRequestType_LogoutRequest : RequestAbstractType
     {
         // Reads the first NameID in the assertion namespace; an absent element throws instead of
         // returning null, because the member is required.
-        get => Carrier_[localName: "NameID", namespaceUri: "urn:oasis:names:tc:SAML:2.0:assertion"]?.Let(it => new NameIdType_NameID(it, witness: out _)) ?? throw new MissingProxyMemberException(message: "Required element \"NameID\" is missing!");
+        get => Carrier_[localname: "NameID", ns: "urn:oasis:names:tc:SAML:2.0:assertion"]?.Let(it => new NameIdType_NameID(it, witness: out _)) ?? throw new MissingProxyMemberException(message: "Required element \"NameID\" is missing!");
         // Appends the given element, so it must belong to the same XmlDocument or AppendChild
         // fails; setting it twice leaves two NameID children.
         init => Carrier_.AppendChild(newChild: value.Carrier_);

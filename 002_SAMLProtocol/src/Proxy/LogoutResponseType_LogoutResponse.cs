@@ -40,12 +40,12 @@ public class LogoutResponseType_LogoutResponse : StatusResponseType
     /// <summary>
     /// Instantiates a new instance of this type that is bound to the created XML element.
     /// </summary>
-    public LogoutResponseType_LogoutResponse(XmlDocument doc) : this(carrier: doc.CreateElement(prefix: "samlp", localName: "LogoutResponse", namespaceUri: "urn:oasis:names:tc:SAML:2.0:protocol"))
+    public LogoutResponseType_LogoutResponse(XmlDocument doc) : this(carrier: doc.CreateElement(prefix: "samlp", localName: "LogoutResponse", namespaceURI: "urn:oasis:names:tc:SAML:2.0:protocol"))
     {
         // Declaring both prefixes on the root keeps the protocol and assertion children that are
         // added later under short prefixes.
-        Carrier_.SetAttribute(localName: "xmlns:samlp", value: "urn:oasis:names:tc:SAML:2.0:protocol");
-        Carrier_.SetAttribute(localName: "xmlns:saml", value: "urn:oasis:names:tc:SAML:2.0:assertion");
+        Carrier_.SetAttribute(name: "xmlns:samlp", value: "urn:oasis:names:tc:SAML:2.0:protocol");
+        Carrier_.SetAttribute(name: "xmlns:saml", value: "urn:oasis:names:tc:SAML:2.0:assertion");
     }
 
     /// <summary>

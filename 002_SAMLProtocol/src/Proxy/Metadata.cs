@@ -40,11 +40,11 @@ public class SpSso_EntityDescriptorType_EntityDescriptor : _EntityDescriptorType
     /// <summary>
     /// Instantiates a new instance of this type that is bound to the created XML element.
     /// </summary>
-    public SpSso_EntityDescriptorType_EntityDescriptor(XmlDocument doc) : this(carrier: doc.CreateElement(prefix: "md", localName: "EntityDescriptor", namespaceUri: "urn:oasis:names:tc:SAML:2.0:metadata"))
+    public SpSso_EntityDescriptorType_EntityDescriptor(XmlDocument doc) : this(carrier: doc.CreateElement(prefix: "md", localName: "EntityDescriptor", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata"))
     {
         // Only the md prefix is declared, because every element this type builds is in the
         // metadata namespace.
-        Carrier_.SetAttribute(localName: "xmlns:md", value: "urn:oasis:names:tc:SAML:2.0:metadata");
+        Carrier_.SetAttribute(name: "xmlns:md", value: "urn:oasis:names:tc:SAML:2.0:metadata");
     }
 
     /// <summary>
@@ -54,7 +54,7 @@ public class SpSso_EntityDescriptorType_EntityDescriptor : _EntityDescriptorType
     {
         // The first SPSSODescriptor in the metadata namespace is taken and each read builds a new
         // wrapper; if none is present, it throws.
-        get => Carrier_[localName: "SPSSODescriptor", namespaceUri: "urn:oasis:names:tc:SAML:2.0:metadata"]?.Let(it => new SpSsoDescriptorType_SPSSODescriptor(it, witness: out _)) ?? throw new MissingProxyMemberException(message: "Required element \"SPSSODescriptor\" is missing!");
+        get => Carrier_[localname: "SPSSODescriptor", ns: "urn:oasis:names:tc:SAML:2.0:metadata"]?.Let(it => new SpSsoDescriptorType_SPSSODescriptor(it, witness: out _)) ?? throw new MissingProxyMemberException(message: "Required element \"SPSSODescriptor\" is missing!");
         // The descriptor element is appended as is, so it has to come from the same XmlDocument.
         init => Carrier_.AppendChild(newChild: value.Carrier_);
     }
@@ -186,7 +186,7 @@ public class SpSsoDescriptorType_SPSSODescriptor : SsoDescriptorType
     /// <summary>
     /// Instantiates a new instance of this type that is bound to the created XML element.
     /// </summary>
-    public SpSsoDescriptorType_SPSSODescriptor(XmlDocument doc) : this(carrier: doc.CreateElement(prefix: "md", localName: "SPSSODescriptor", namespaceUri: "urn:oasis:names:tc:SAML:2.0:metadata"))
+    public SpSsoDescriptorType_SPSSODescriptor(XmlDocument doc) : this(carrier: doc.CreateElement(prefix: "md", localName: "SPSSODescriptor", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata"))
     {
         // Here, we set the default value if the attribute is missing.
         if (!Carrier_.HasAttribute("WantAssertionsSigned")) WantAssertionsSigned = true;
@@ -225,7 +225,7 @@ public class SpSsoDescriptorType_SPSSODescriptor : SsoDescriptorType
         // GetElementsByTagName searches every descendant, not just direct children, and the query
         // runs again on each enumeration.
         get => Carrier_
-              ?.GetElementsByTagName(localName: "AssertionConsumerService", namespaceUri: "urn:oasis:names:tc:SAML:2.0:metadata")
+              ?.GetElementsByTagName(localName: "AssertionConsumerService", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata")
                .OfType<XmlElement>()
                .Select(element => element?.Let(it => new IndexedEndpointType_AssertionConsumerService(it, witness: out _)) ?? throw new MissingProxyMemberException(message: "Required element \"AssertionConsumerService\" is missing!"));
         // Each endpoint is appended in turn, so assigning the list twice duplicates the elements.

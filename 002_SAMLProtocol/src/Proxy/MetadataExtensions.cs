@@ -47,7 +47,7 @@ public class SsoDescriptorType : RoleDescriptorType
         // Matches SingleLogoutService at any depth under this element, and the lazy query reflects
         // later changes to the document.
         get => Carrier_
-              .GetElementsByTagName(localName: "SingleLogoutService", namespaceUri: "urn:oasis:names:tc:SAML:2.0:metadata")
+              .GetElementsByTagName(localName: "SingleLogoutService", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata")
                .OfType<XmlElement>()
                .Select(element => element?.Let(it => new EndpointType_SingleLogoutService(it, witness: out _)) ?? throw new MissingProxyMemberException(message: "Required element \"SingleLogoutService\" is missing!"));
         // Unlike AssertionConsumerSerivices, a null sequence here throws instead of adding
@@ -78,7 +78,7 @@ public class SsoDescriptorType : RoleDescriptorType
         // An empty result is allowed even though the member is required; the throw only covers a
         // null element, which OfType already rules out.
         get => Carrier_
-              .GetElementsByTagName(localName: "KeyDescriptor", namespaceUri: "urn:oasis:names:tc:SAML:2.0:metadata")
+              .GetElementsByTagName(localName: "KeyDescriptor", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata")
                .OfType<XmlElement>()
                .Select(element => element?.Let(it => new KeyDescriptorType_KeyDescriptor(it, witness: out _)) ?? throw new MissingProxyMemberException(message: "Required element \"KeyDescriptor\" is missing!"));
         // Each descriptor element is appended, so it has to belong to this document.
@@ -131,7 +131,7 @@ public class IndexedEndpointType_AssertionConsumerService : EndpointType
     /// <summary>
     /// Instantiates a new instance of this type that is bound to the created XML element.
     /// </summary>
-    public IndexedEndpointType_AssertionConsumerService(XmlDocument doc) : this(carrier: doc.CreateElement(prefix: "md", localName: "AssertionConsumerService", namespaceUri: "urn:oasis:names:tc:SAML:2.0:metadata"))
+    public IndexedEndpointType_AssertionConsumerService(XmlDocument doc) : this(carrier: doc.CreateElement(prefix: "md", localName: "AssertionConsumerService", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata"))
     { }
 
     /// <summary>
@@ -208,7 +208,7 @@ public class RoleDescriptorType : Seriously.Proxy.Proxy
         // Each set appends a new ID element; null adds nothing.
         init => value?.Also(it =>
                             {
-                                var element = Carrier_.OwnerDocument.CreateElement(prefix: "md", localName: "ID", namespaceUri: "urn:oasis:names:tc:SAML:2.0:metadata");
+                                var element = Carrier_.OwnerDocument.CreateElement(prefix: "md", localName: "ID", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata");
                                 element.InnerText = it;
                                 Carrier_.AppendChild(element);
                             });
@@ -333,7 +333,7 @@ public class EndpointType_SingleLogoutService : EndpointType
     /// <summary>
     /// Instantiates a new instance of this type that is bound to the created XML element.
     /// </summary>
-    public EndpointType_SingleLogoutService(XmlDocument doc) : base(doc, doc.CreateElement(prefix: "md", localName: "SingleLogoutService", namespaceUri: "urn:oasis:names:tc:SAML:2.0:metadata"))
+    public EndpointType_SingleLogoutService(XmlDocument doc) : base(doc, doc.CreateElement(prefix: "md", localName: "SingleLogoutService", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata"))
     { }
 }
 
@@ -370,7 +370,7 @@ public class EndpointType_SingleSignOnService : EndpointType
     /// <summary>
     /// Instantiates a new instance of this type that is bound to the created XML element.
     /// </summary>
-    public EndpointType_SingleSignOnService(XmlDocument doc) : base(doc, doc.CreateElement(prefix: "md", localName: "SingleSignOnService", namespaceUri: "urn:oasis:names:tc:SAML:2.0:metadata"))
+    public EndpointType_SingleSignOnService(XmlDocument doc) : base(doc, doc.CreateElement(prefix: "md", localName: "SingleSignOnService", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata"))
     { }
 }
 
@@ -408,7 +408,7 @@ public class EndpointType_NameIDMappingSerivce : EndpointType
     /// <summary>
     /// Instantiates a new instance of this type that is bound to the created XML element.
     /// </summary>
-    public EndpointType_NameIDMappingSerivce(XmlDocument doc) : base(doc, doc.CreateElement(prefix: "md", localName: "NameIDMappingSerivce", namespaceUri: "urn:oasis:names:tc:SAML:2.0:metadata"))
+    public EndpointType_NameIDMappingSerivce(XmlDocument doc) : base(doc, doc.CreateElement(prefix: "md", localName: "NameIDMappingSerivce", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata"))
     { }
 }
 
@@ -445,7 +445,7 @@ public class EndpointType_AssertionIDRequestService : EndpointType
     /// <summary>
     /// Instantiates a new instance of this type that is bound to the created XML element.
     /// </summary>
-    public EndpointType_AssertionIDRequestService(XmlDocument doc) : base(doc, doc.CreateElement(prefix: "md", localName: "AssertionIDRequestService", namespaceUri: "urn:oasis:names:tc:SAML:2.0:metadata"))
+    public EndpointType_AssertionIDRequestService(XmlDocument doc) : base(doc, doc.CreateElement(prefix: "md", localName: "AssertionIDRequestService", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata"))
     { }
 }
 
@@ -483,7 +483,7 @@ public class KeyDescriptorType_KeyDescriptor : Seriously.Proxy.Proxy
     /// <summary>
     /// Instantiates a new instance of this type that is bound to the created XML element.
     /// </summary>
-    public KeyDescriptorType_KeyDescriptor(XmlDocument doc) : this(carrier: doc.CreateElement(prefix: "md", localName: "KeyDescriptor", namespaceUri: "urn:oasis:names:tc:SAML:2.0:metadata"))
+    public KeyDescriptorType_KeyDescriptor(XmlDocument doc) : this(carrier: doc.CreateElement(prefix: "md", localName: "KeyDescriptor", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata"))
     { }
 
     /// <inheritdoc cref="AccessorDeclaration_OptionalAttribute"/>

@@ -45,7 +45,7 @@ public static class SerializationExtension
     /// Adds an enveloped signature over the whole document; an already signed object is left
     /// untouched.
     /// </summary>
-    internal static void Sign<T>(T obj, AsymmetricAlgorithm key) where T: Signable
+    internal static void Sign<T>(this T obj, AsymmetricAlgorithm key) where T: Signable
     {
         XmlDocument doc = obj.Carrier_.OwnerDocument;
 
@@ -75,7 +75,7 @@ public static class SerializationExtension
     /// Same signing steps as Sign, but the element is returned rather than attached; gives null
     /// when a signature already exists.
     /// </summary>
-    internal static XmlElement? GetSignatureElement<T>(T obj, AsymmetricAlgorithm key) where T: Signable
+    internal static XmlElement? GetSignatureElement<T>(this T obj, AsymmetricAlgorithm key) where T: Signable
     {
         XmlDocument doc = obj.Carrier_.OwnerDocument;
 
@@ -154,11 +154,11 @@ public static class SerializationExtension
     }
     
     /// <summary>
-    /// Builds a redirect-binding query: optionally deflated, base64 and URL-encoded message, then
-    /// SigAlg and Signature when a key is given.
+    /// Builds a redirect-binding query: deflated unless inflate is false, base64 and URL-encoded
+    /// message, then SigAlg and Signature when a key is given.
     /// </summary>
     internal static string UrlEncode<T>(this T obj, SamlHttpMessageKind? kind, 
-        AsymmetricAlgorithm? signingKey, bool isDeflated) where T: Signable
+        AsymmetricAlgorithm? signingKey = null, bool inflate = true) where T: Signable
     {
         ArgumentNullException.ThrowIfNull(obj);
 
@@ -171,7 +171,7 @@ public static class SerializationExtension
         }).Append('='); }
 
         var ms = new MemoryStream();
-        using (Stream deflateStream = isDeflated
+        using (Stream deflateStream = inflate
                 ? new DeflateStream(ms, CompressionMode.Compress)
                 : ms)
         using (var sw = new StreamWriter(deflateStream))
@@ -317,9 +317,10 @@ public static class SerializationExtension
     /// decoded message.
     /// </summary>
     internal static XmlReader UrlDecode(this QueryString query, X509Certificate2 cert, 
-        out SamlHttpMessageKind? kind, out byte[]? data)
+        out SamlHttpMessageKind? kind, out bool? verified)
     {
         kind = null;
+        verified = null;
         string? samlRequestOrResponse = null, relayState = null;
         string? sigAlg = null;
         byte[]? signature = null;
@@ -452,8 +453,9 @@ public static class SerializationExtension
             }
         }
 
+        verified = true;
         return samlRequestOrResponse.IntoUrlDecodedXmlReaderUnchecked(
-            out data, true
+            out _, true
         );
     }
 
