@@ -57,9 +57,9 @@ namespace SAML
                 return true;
             }
 
-            // The "./" prefix reads relative to the working directory. The File.Exists check above
-            // has the same base unless the override is an absolute path.
-            string text = FileUtils.ReadAllTextChecked("./" + initFile);
+            // The path is read as given, relative to the working directory or absolute, with the
+            // same base as the File.Exists check above.
+            string text = FileUtils.ReadAllTextChecked(initFile);
             Serilog.Log.Information("Found {initFile}. Start processing...", initFile);
 
             RawInitMerge im;
@@ -164,6 +164,8 @@ namespace SAML
                         or InitAction.REFRESH)
                     {
                         ResetLsvTemplates(tcpguiPM);
+                        if (bl.Inner.MergeUpdateBodyLoginCaptcha)
+                            UpdateBodyLoginCaptchaTemplates(tcpguiPM, revert: true);
                     }
 
                     if (restartRequired && bl.Inner.AutoRestartLsv)
@@ -655,9 +657,9 @@ addEventListener("load", () => {
 </script>
 """;
 
-            // The script is split on "\r\n" only, so a file saved with "\n" endings would reach
-            // AppendLine as a single line.
-            foreach (string line in js.Split("\r\n", StringSplitOptions.None))
+            // The script is split on CRLF or LF, as LengthPrefixedEncoding.Encode does, so each
+            // script line reaches AppendLine on its own.
+            foreach (string line in js.Split(StringUtils.crlf, StringSplitOptions.None))
             {
                 newTpl.AppendLine(line.AsSpan());
             }

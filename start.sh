@@ -1,0 +1,11 @@
+#!/usr/bin/env bash
+# Builds everything, then starts the stand-ins and the service in a fresh working folder, ./run,
+# copied from 001_SAML/example. Ctrl+C stops all of them.
+set -e
+cd "$(dirname "$0")"
+dotnet build SAML.slnx
+rm -rf run && cp -r 001_SAML/example run && cd run
+trap 'kill $(jobs -p) 2>/dev/null' EXIT
+dotnet ../stubs/Tcpgui/bin/Debug/net10.0/Tcpgui.dll --port 2306 --user postmaster@lists.example --password secret &
+sleep 1
+dotnet ../001_SAML/bin/Debug/net10.0/SAML.dll
