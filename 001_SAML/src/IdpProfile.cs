@@ -72,9 +72,8 @@ class IdpProfile
         string? detectedUrl = null;
         if (method == null)
         {
-            // With no configured binding, the URL prefers Redirect while the method prefers POST,
-            // so when both exist the two disagree.
-            detectedUrl = redirect ?? post;
+            // With no configured binding, POST is preferred and the URL follows the chosen method.
+            detectedUrl = post ?? redirect;
             method = post?.Let(_ => BindingMethod.POST) ?? redirect?.Let(_ => BindingMethod.REDIRECT);
         }
         else if (method == BindingMethod.POST)

@@ -69,11 +69,12 @@ public sealed class TcpguiServer : IDisposable
                 var frame = new byte[BinaryPrimitives.ReadInt32BigEndian(header)];
                 await stream.ReadExactlyAsync(frame);
                 var reply = Answer(Encoding.UTF8.GetString(frame, 2, frame.Length - 2), out var restart);
+                if (restart) Restart(client);
                 var body = Encoding.UTF8.GetBytes(reply.Replace("\n", "\r\n"));
                 var head = new byte[8];
                 BinaryPrimitives.WriteInt32BigEndian(head.AsSpan(4), body.Length);
                 await stream.WriteAsync(head.Concat(body).ToArray());
-                if (restart) Restart();
+                if (restart) return;
             }
         }
         catch (Exception e) when (e is IOException or EndOfStreamException or ObjectDisposedException or SocketException) { }
@@ -84,12 +85,12 @@ public sealed class TcpguiServer : IDisposable
         }
     }
 
-    /// <summary>As a restart would: every token ends and every connection drops.</summary>
-    void Restart()
+    /// <summary>As a restart would: every token ends and every connection drops, the asking one once answered.</summary>
+    void Restart(TcpClient asking)
     {
         Restarts++;
         Tokens.Clear();
-        foreach (var client in clients.Keys) client.Dispose();
+        foreach (var client in clients.Keys.Where(c => c != asking)) client.Dispose();
     }
 
     string Answer(string command, out bool restart)
