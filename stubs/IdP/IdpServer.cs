@@ -63,8 +63,8 @@ public sealed class IdpServer : IAsyncDisposable
         builder.Logging.ClearProviders();
         app = builder.Build();
         app.MapGet("/metadata", () => Results.Text(Metadata(), "text/xml"));
-        app.MapGet("/sso", RedirectSignOn);
-        app.MapPost("/sso", PostSignOn);
+        app.MapGet("/sso/Redirect", RedirectSignOn);
+        app.MapPost("/sso/POST", PostSignOn);
         app.MapPost("/login", (HttpContext context) => Html(AutoPost(context.Request.Form["acs"]!, "SAMLResponse",
             Response(new SignOn(context.Request.Form["id"]!, context.Request.Form["acs"]!, context.Request.Form["email"]!)))));
         app.MapGet("/slo", SingleLogout);
@@ -87,7 +87,7 @@ public sealed class IdpServer : IAsyncDisposable
     string Metadata()
     {
         var sso = string.Concat(Options.Bindings.Select(b =>
-            $"""<md:SingleSignOnService Binding="{Saml.Binding}{b}" Location="{Options.Url}/sso"/>"""));
+            $"""<md:SingleSignOnService Binding="{Saml.Binding}{b}" Location="{Options.Url}/sso/{b}"/>"""));
         var slo = Options.Slo ? $"""<md:SingleLogoutService Binding="{Saml.Binding}Redirect" Location="{Options.Url}/slo"/>""" : "";
         return $"""
             <md:EntityDescriptor xmlns:md="urn:oasis:names:tc:SAML:2.0:metadata" entityID="{Options.EntityId}" validUntil="{Xml(DateTime.UtcNow.AddDays(1))}">

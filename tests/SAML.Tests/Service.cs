@@ -9,7 +9,7 @@ namespace SAML.Tests;
 /// <summary>
 /// The built SAML.dll run as a user runs it: in its own working folder, on a free loopback port.
 /// </summary>
-sealed class Service : IDisposable
+public sealed class Service : IDisposable
 {
     public static readonly string Root = FindRoot();
     static readonly string Config = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/')).Parent!.Name;
