@@ -87,7 +87,7 @@ class SessionBroker(
         );
         samlCookie.AppendInto(response.Cookies);
         newSsoRenew.AppendInto(response.Cookies);
-        await response.WriteAsJsonAsync(new { validUntil = newToken, newCert = samlCookie.Value, valid = true });
+        await response.WriteAsJsonAsync(new { x = newToken, newCert = samlCookie.Value, n = true });
     }
     internal static async void OnBrokerApi(HttpContext context, SessionBroker broker) {
         LogonInfo? info;

@@ -86,7 +86,7 @@ public sealed class TcpguiServer : IDisposable
     }
 
     /// <summary>As a restart would: every token ends and every connection drops, the asking one once answered.</summary>
-    void Restart(TcpClient asking)
+    public void Restart(TcpClient? asking = null)
     {
         Restarts++;
         Tokens.Clear();

@@ -48,17 +48,17 @@ public sealed class Deployment : IDisposable
         }).Result;
     }
 
-    public HttpResponseMessage Get(string url, string? cookies = null, string? referer = null)
+    public HttpResponseMessage Get(string url, string? cookies = null, string? referer = null, Service? on = null)
     {
-        var request = new HttpRequestMessage(HttpMethod.Get, url.StartsWith('/') ? Service.Url + url : url);
+        var request = new HttpRequestMessage(HttpMethod.Get, url.StartsWith('/') ? (on ?? Service).Url + url : url);
         if (cookies != null) request.Headers.Add("Cookie", cookies);
         if (referer != null) request.Headers.Referrer = new Uri(referer);
         return Service.Http.SendAsync(request).Result;
     }
 
-    public HttpResponseMessage Post(string url, IEnumerable<KeyValuePair<string, string>> form, string? cookies = null)
+    public HttpResponseMessage Post(string url, IEnumerable<KeyValuePair<string, string>> form, string? cookies = null, Service? on = null)
     {
-        var request = new HttpRequestMessage(HttpMethod.Post, url.StartsWith('/') ? Service.Url + url : url) { Content = new FormUrlEncodedContent(form) };
+        var request = new HttpRequestMessage(HttpMethod.Post, url.StartsWith('/') ? (on ?? Service).Url + url : url) { Content = new FormUrlEncodedContent(form) };
         if (cookies != null) request.Headers.Add("Cookie", cookies);
         return Service.Http.SendAsync(request).Result;
     }
@@ -84,9 +84,9 @@ public sealed class Deployment : IDisposable
     /// A whole sign-on as a browser makes it: the SP's request to the IdP, the IdP's form with the
     /// e-mail, then the IdP's auto-posted Response to the ACS. Returns the ACS's answer.
     /// </summary>
-    public HttpResponseMessage SignOn(string profile, string email, string? cookies = null)
+    public HttpResponseMessage SignOn(string profile, string email, string? cookies = null, Service? on = null)
     {
-        var start = Get($"/sp/{profile}");
+        var start = Get($"/sp/{profile}", on: on);
         HttpResponseMessage signIn;
         if (start.StatusCode == HttpStatusCode.Found) signIn = Get(Location(start));
         else
@@ -99,12 +99,26 @@ public sealed class Deployment : IDisposable
         fields["email"] = email;
         var autoPost = Post(signIn.RequestMessage!.RequestUri!.GetLeftPart(UriPartial.Authority) + "/login", fields)
             .Content.ReadAsStringAsync().Result;
-        return Post(Action(autoPost), Form(autoPost), cookies);
+        return Post(Action(autoPost), Form(autoPost), cookies, on);
     }
 
     /// <summary>The cookie header a browser sends back after a sign-on.</summary>
-    public string SignedInCookies(string profile, string email)
-        => string.Join("; ", Cookies(SignOn(profile, email)).Where(c => c.Value != "").Select(c => $"{c.Key}={c.Value}"));
+    public string SignedInCookies(string profile, string email, Service? on = null)
+        => string.Join("; ", Cookies(SignOn(profile, email, on: on)).Where(c => c.Value != "").Select(c => $"{c.Key}={c.Value}"));
+
+    /// <summary>
+    /// Another service in full mode beside the first, with the same profiles, against its own
+    /// TCPGUI stand-in and with its SSO user in the settings.
+    /// </summary>
+    public Service Another(TcpguiServer lsv, string extra = "")
+    {
+        lsv.Passwords["sso@lists.example"] = "sso-secret";
+        lsv.Syscfg["LOGIN_AS_ALLOWED_USERS"] = "sso@lists.example";
+        var service = new Service();
+        service.WriteSettings($"\"TcpguiPort\": {lsv.Port}, \"SsoUser\": \"sso@lists.example\", \"SsoUserAuth\": \"sso-secret\", {extra}", Profiles());
+        Assert.True(service.Start(), service.Output.ToString());
+        return service;
+    }
 
     public static string Query(string url, string name) => HttpUtility.ParseQueryString(new Uri(url).Query)[name]!;
 
