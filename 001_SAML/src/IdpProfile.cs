@@ -23,8 +23,8 @@ class IdpProfile
     public bool SLO => Inner.SLO;
     public string SpUri { get; }
     public string SpRoute { get; }
-    public string SpSloRoute { get; } = "";
-    public string SpSloUrl { get; } = "";
+    public string SpSloRoute { get; private set; } = "";
+    public string SpSloUrl { get; private set; } = "";
     public X509Certificate2 CertificateSign { get; }
 
     /// <summary>
@@ -37,8 +37,8 @@ class IdpProfile
 
         SpUri = samlConfig.SpUrl.JoinPath(Id);
         SpRoute = samlConfig.SPRoute.JoinPath(Id);
-        // Logout routes stay empty unless SLO is configured; they are fixed here, so a later SLO
-        // disable leaves them set.
+        // Logout routes stay empty unless SLO is configured; they are cleared again below when the
+        // IdP offers no HTTP-Redirect logout.
         if (SLO)
         {
             SpSloRoute = SpRoute.JoinPath("logout");
@@ -113,8 +113,10 @@ class IdpProfile
             Log.Information("The IdP ({id}) doesn't sppport SLO via HTTP-Redirect.", Name);
             if (SLO)
             {
-                // Mutates the shared raw profile, so the SLO property reads false afterwards.
+                // Mutates the shared raw profile, so the SLO property reads false afterwards, and
+                // neither the metadata nor the setup page offers the logout route.
                 Inner.SLO = false;
+                SpSloRoute = SpSloUrl = "";
                 Log.Information("SLO for {id} has been disabled.", Name);
             }
         }

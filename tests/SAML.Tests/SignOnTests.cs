@@ -83,6 +83,9 @@ public class SignOnTests(Deployment d)
         Assert.Equal("", cookies["SSOFROM"]);
         Assert.NotEmpty(cookies["SAMLTOKEN"]);
         Assert.True(long.Parse(cookies["SSORENEW"]) > DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+        // The logon page's LOGIN-SSO template, written by INIT, links each profile's sign-on.
+        var links = d.Lsv.SiteTemplates["WWW:LOGIN-SSO"].Where(line => line.StartsWith("<a href="));
+        Assert.Equal(["redir", "post", "simple"], links.Select(line => line.Split('"')[1].Split('/').Last()));
         // Without SSOFROM the start page is the default one.
         Assert.StartsWith("http://lists.example/scripts/wa.exe?INDEX&X=", Deployment.Location(d.SignOn("redir", "jane@lists.example")));
     }
