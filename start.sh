@@ -8,5 +8,5 @@ rm -rf run && cp -r 001_SAML/example run && cd run
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 dotnet ../stubs/Tcpgui/bin/Debug/net10.0/Tcpgui.dll --port 2306 --user postmaster@lists.example --password secret &
 dotnet ../stubs/IdP/bin/Debug/net10.0/IdP.dll --url http://127.0.0.1:5100 --sp-slo http://127.0.0.1:5000/sp/idp/logout &
-sleep 2
+until curl -sf http://127.0.0.1:5100/metadata >/dev/null; do sleep 0.5; done
 dotnet ../001_SAML/bin/Debug/net10.0/SAML.dll

@@ -2,6 +2,7 @@ using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Xml;
+using IdP;
 
 namespace SAML.Tests;
 
@@ -55,14 +56,31 @@ public class SafeModeTests
     }
 
     [Fact]
-    public void SettingsWithoutServiceUrlStopTheStart()
+    public void BadSettingsStopTheStart()
     {
         using var service = new Service();
+        void Refused()
+        {
+            Assert.False(service.Start());
+            Assert.NotEqual(0, service.Process!.ExitCode);
+        }
         service.WriteSettings();
         var path = Path.Combine(service.Dir, "samlsettings.json");
         File.WriteAllLines(path, File.ReadAllLines(path).Where(line => !line.Contains("ServiceUrl")));
-        Assert.False(service.Start());
-        Assert.NotEqual(0, service.Process!.ExitCode);
+        Refused();
+        service.WriteSettings();
+        File.WriteAllText(path, File.ReadAllText(path).Replace($"\"LocalBinding\": \"127.0.0.1:{service.Port}\"", "\"LocalBinding\": \"127.0.0.1:port\""));
+        Refused();
+        var url = $"http://127.0.0.1:{Service.FreePort()}";
+        string Profile(string id) => $$"""{ "Name": "A", "Id": "{{id}}", "MetadataUrl": "{{url}}/metadata", "TrustMetadata": true }""";
+        var idp = IdpServer.Start(new IdpOptions { Url = url, EntityId = url }).Result;
+        service.WriteSettings(profiles: Profile("a-1"));
+        Refused();
+        service.WriteSettings(profiles: Profile("a1"));
+        Assert.True(service.Start(), service.Output.ToString());
+        // Once the IdP has gone its metadata can't be fetched.
+        idp.DisposeAsync().AsTask().Wait();
+        Refused();
     }
 
     [Fact]
