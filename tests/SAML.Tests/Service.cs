@@ -50,24 +50,18 @@ public sealed class Service : IDisposable
         return dir.FullName;
     }
 
-    public static Process Run(string dll, string dir, StringWriter output, params string[] args)
-    {
-        var info = new ProcessStartInfo("dotnet") { WorkingDirectory = dir, RedirectStandardOutput = true, RedirectStandardError = true };
-        info.ArgumentList.Add(Path.Combine(Root, dll.Replace("{config}", Config)));
-        foreach (var arg in args) info.ArgumentList.Add(arg);
-        var process = System.Diagnostics.Process.Start(info)!;
-        process.OutputDataReceived += (_, e) => { lock (output) output.WriteLine(e.Data); };
-        process.ErrorDataReceived += (_, e) => { lock (output) output.WriteLine(e.Data); };
-        process.BeginOutputReadLine();
-        process.BeginErrorReadLine();
-        return process;
-    }
-
     /// <summary>Starts the service; returns once /build answers, or false when the process ended first.</summary>
     public bool Start(params string[] args)
     {
         Stop();
-        Process = Run("001_SAML/bin/{config}/net10.0/SAML.dll", Dir, Output, args);
+        var info = new ProcessStartInfo("dotnet") { WorkingDirectory = Dir, RedirectStandardOutput = true, RedirectStandardError = true };
+        info.ArgumentList.Add(Path.Combine(Root, "001_SAML", "bin", Config, "net10.0", "SAML.dll"));
+        foreach (var arg in args) info.ArgumentList.Add(arg);
+        Process = System.Diagnostics.Process.Start(info)!;
+        Process.OutputDataReceived += (_, e) => { lock (Output) Output.WriteLine(e.Data); };
+        Process.ErrorDataReceived += (_, e) => { lock (Output) Output.WriteLine(e.Data); };
+        Process.BeginOutputReadLine();
+        Process.BeginErrorReadLine();
         for (var i = 0; i < 300; i++)
         {
             if (Process.HasExited) return false;
