@@ -78,6 +78,9 @@ public sealed class IdpServer : IAsyncDisposable
         return server;
     }
 
+    /// <summary>Ends when the host is asked to stop (SIGTERM, or Ctrl+C in a terminal).</summary>
+    public Task WaitForShutdown() => app.WaitForShutdownAsync();
+
     public async ValueTask DisposeAsync()
     {
         await app.DisposeAsync();

@@ -17,4 +17,4 @@ await using var idp = await IdpServer.Start(new IdpOptions
     SpSloUrl = options.GetValueOrDefault("sp-slo"),
 });
 Console.WriteLine($"IdP stand-in: metadata at {url}/metadata");
-await Task.Delay(Timeout.Infinite);
+await idp.WaitForShutdown();
