@@ -127,8 +127,7 @@ public sealed class IdpServer : IAsyncDisposable
         else if (form.ContainsKey("Signature"))
         {
             var text = $"SAMLRequest={Encoding.ASCII.GetString(bytes)}&SigAlg={form["SigAlg"]}";
-            verified = cert.GetRSAPublicKey()!.VerifyData(Encoding.ASCII.GetBytes(text), Convert.FromBase64String(form["Signature"]!),
-                HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            verified = Verifies(cert, text, Convert.FromBase64String(form["Signature"]!));
         }
         else verified = !Options.WantSigned;
         return verified ? SignInForm(request) : Results.BadRequest("The AuthnRequest's signature does not verify.");
@@ -217,9 +216,12 @@ public sealed class IdpServer : IAsyncDisposable
         var pairs = rawQuery.TrimStart('?').Split('&').Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "");
         if (!pairs.TryGetValue("Signature", out var signature) || !pairs.TryGetValue("SigAlg", out var sigAlg)) return false;
         var text = $"{kind}={pairs[kind]}" + (pairs.TryGetValue("RelayState", out var relay) ? $"&RelayState={relay}" : "") + $"&SigAlg={sigAlg}";
-        return cert.GetRSAPublicKey()!.VerifyData(Encoding.ASCII.GetBytes(text), Convert.FromBase64String(HttpUtility.UrlDecode(signature)),
-            HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        return Verifies(cert, text, Convert.FromBase64String(HttpUtility.UrlDecode(signature)));
     }
+
+    /// <summary>An RSA-SHA256 signature over the ASCII text, as both SimpleSign and Redirect use.</summary>
+    static bool Verifies(X509Certificate2 cert, string text, byte[] signature)
+        => cert.GetRSAPublicKey()!.VerifyData(Encoding.ASCII.GetBytes(text), signature, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
 
     static string Inflate(string base64)
     {

@@ -71,12 +71,10 @@ public class BrokerTests(Deployment d)
     [Fact]
     public void ErrorAnswers()
     {
-        var logon = "http://lists.example/scripts/wa.exe?LOGON=INDEX";
         void Reset(HttpResponseMessage response)
         {
-            Assert.Equal(logon, Json(response).GetProperty("redirect").GetString());
-            Assert.Equal("RESET", Deployment.Cookies(response)["SAMLTOKEN"]);
-            Assert.Equal("0", Deployment.Cookies(response)["SSOLOGIN"]);
+            Assert.Equal(Deployment.Logon, Json(response).GetProperty("redirect").GetString());
+            Deployment.AssertReset(response);
         }
         Assert.Equal(HttpStatusCode.Unauthorized, d.Get("/saml/broker/logck").StatusCode);
         Assert.Equal(HttpStatusCode.Unauthorized, d.Get("/saml/broker/logck", "SAMLTOKEN=RESET").StatusCode);

@@ -18,6 +18,7 @@ public class DeploymentCollection : ICollectionFixture<Deployment> { }
 public sealed class Deployment : IDisposable
 {
     public const string Postmaster = "postmaster@lists.example";
+    public const string Logon = "http://lists.example/scripts/wa.exe?LOGON=INDEX";
     public readonly TcpguiServer Lsv = new(0, Postmaster, "secret", TimeSpan.FromMinutes(14));
     public readonly Service Service = new();
     public readonly IdpServer RedirectIdp, PostIdp, SimpleIdp;
@@ -50,7 +51,7 @@ public sealed class Deployment : IDisposable
 
     public HttpResponseMessage Get(string url, string? cookies = null, string? referer = null, Service? on = null)
     {
-        var request = new HttpRequestMessage(HttpMethod.Get, url.StartsWith('/') ? (on ?? Service).Url + url : url);
+        var request = new HttpRequestMessage(HttpMethod.Get, At(url, on));
         if (cookies != null) request.Headers.Add("Cookie", cookies);
         if (referer != null) request.Headers.Referrer = new Uri(referer);
         return Service.Http.SendAsync(request).Result;
@@ -58,9 +59,19 @@ public sealed class Deployment : IDisposable
 
     public HttpResponseMessage Post(string url, IEnumerable<KeyValuePair<string, string>> form, string? cookies = null, Service? on = null)
     {
-        var request = new HttpRequestMessage(HttpMethod.Post, url.StartsWith('/') ? (on ?? Service).Url + url : url) { Content = new FormUrlEncodedContent(form) };
+        var request = new HttpRequestMessage(HttpMethod.Post, At(url, on)) { Content = new FormUrlEncodedContent(form) };
         if (cookies != null) request.Headers.Add("Cookie", cookies);
         return Service.Http.SendAsync(request).Result;
+    }
+
+    /// <summary>A path on the given service (the first by default), or an absolute URL as it is.</summary>
+    string At(string url, Service? on) => url.StartsWith('/') ? (on ?? Service).Url + url : url;
+
+    /// <summary>The broker session ended: its token cookie reset and the SSO login flag off.</summary>
+    public static void AssertReset(HttpResponseMessage response)
+    {
+        Assert.Equal("RESET", Cookies(response)["SAMLTOKEN"]);
+        Assert.Equal("0", Cookies(response)["SSOLOGIN"]);
     }
 
     public static string Location(HttpResponseMessage response)

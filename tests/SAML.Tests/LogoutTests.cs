@@ -9,39 +9,32 @@ namespace SAML.Tests;
 [Collection("deployment")]
 public class LogoutTests(Deployment d)
 {
-    const string Logon = "http://lists.example/scripts/wa.exe?LOGON=INDEX";
     string SloUrl => d.Service.Url + "/sp/redir/logout";
-
-    static void AssertReset(HttpResponseMessage response)
-    {
-        Assert.Equal("RESET", Deployment.Cookies(response)["SAMLTOKEN"]);
-        Assert.Equal("0", Deployment.Cookies(response)["SSOLOGIN"]);
-    }
 
     [Fact]
     public void SpLogoutWithoutSloEndsOnTheLogonPage()
     {
         var logout = d.Get("/saml/broker/logout", d.SignedInCookies("post", "eve@lists.example"));
-        AssertReset(logout);
-        Assert.Equal(Logon + "&msg=Logout+successfully.", Deployment.Location(logout));
+        Deployment.AssertReset(logout);
+        Assert.Equal(Deployment.Logon + "&msg=Logout+successfully.", Deployment.Location(logout));
 
         var anonymous = d.Get("/saml/broker/logout");
-        AssertReset(anonymous);
-        Assert.Equal(Logon, Deployment.Location(anonymous));
+        Deployment.AssertReset(anonymous);
+        Assert.Equal(Deployment.Logon, Deployment.Location(anonymous));
     }
 
     [Fact]
     public void SpLogoutWithSloGoesThroughTheIdpAndBack()
     {
         var logout = d.Get("/saml/broker/logout", d.SignedInCookies("redir", "fay@lists.example"));
-        AssertReset(logout);
+        Deployment.AssertReset(logout);
         var toIdp = Deployment.Location(logout);
         Assert.StartsWith(d.RedirectIdp.Options.Url + "/slo?SAMLRequest=", toIdp);
         Assert.Contains("&Signature=", toIdp);
         // The IdP stand-in answers 400 unless the query's signature verifies with the SP's metadata.
         var back = Deployment.Location(d.Get(toIdp));
         Assert.StartsWith(SloUrl + "?SAMLResponse=", back);
-        Assert.Equal(Logon + "&msg=Logout+successfully.", Deployment.Location(d.Get(back)));
+        Assert.Equal(Deployment.Logon + "&msg=Logout+successfully.", Deployment.Location(d.Get(back)));
     }
 
     [Fact]
@@ -55,8 +48,8 @@ public class LogoutTests(Deployment d)
         Assert.Equal(Saml.Success, d.RedirectIdp.LastLogoutStatus);
 
         var api = d.Get("/saml/broker/api?ref=http%3A%2F%2Flists.example%2Fscripts%2Fwa.exe%3FA0%3DLIST1", cookies);
-        AssertReset(api);
-        Assert.Contains(Logon, api.Content.ReadAsStringAsync().Result);
+        Deployment.AssertReset(api);
+        Assert.Contains(Deployment.Logon, api.Content.ReadAsStringAsync().Result);
     }
 
     static string Base64(string xml) => Convert.ToBase64String(Encoding.UTF8.GetBytes(xml));

@@ -99,7 +99,7 @@ public class SignOnTests(Deployment d)
         {
             var answer = d.Post("/saml/post", [new("SAMLResponse", response)]);
             var location = Deployment.Location(answer);
-            Assert.StartsWith("http://lists.example/scripts/wa.exe?LOGON=INDEX", location);
+            Assert.StartsWith(Deployment.Logon, location);
             Assert.Equal("0", Deployment.Cookies(answer)["SSOLOGIN"]);
             return HttpUtility.ParseQueryString(new Uri(location).Query)["msg"] ?? "";
         }
