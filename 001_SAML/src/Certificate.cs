@@ -74,7 +74,9 @@ sealed class StoredCertificateProvider : ICertificateService, IDisposable {
             var expireDate = DateTime.Parse(cert.GetExpirationDateString()!);
             Log.Debug("Cert expiration date: {expireDate}", expireDate.ToString());
             if (DateTime.UtcNow.AddDays(45) > expireDate) {
-                cert.Dispose();
+                // The provider's current certificate stays usable for signers still holding it
+                // and for the renewal log; only one loaded here is released.
+                if (cert != existingCert) cert.Dispose();
                 Log.Information("Certificate will expire soon. Renewing...");
                 (cert, key) = GenerateSigningCertificate();
                 refreshProvider = true;

@@ -38,7 +38,10 @@ internal partial class SamlCookie : Cookie
     private static readonly string outerId = Guid.NewGuid().ToString()[..8];
     private static readonly string innerId = Guid.NewGuid().ToString()[..8];
 
-    private static readonly Aes aes = Aes.Create();
+    // AES-GCM under a key made at start, with a fresh nonce per cookie: a changed cookie fails
+    // its tag check.
+    private static readonly byte[] key = RandomNumberGenerator.GetBytes(32);
+    private const int nonceSize = 12, tagSize = 16;
 
     private string token;
     private string email;
@@ -151,15 +154,13 @@ internal partial class SamlCookie : Cookie
         }
 
         var cookie = innerId + "-" + innerValue;
-        byte[] encrypted;
-        using (var transform = aes.CreateEncryptor())
-        using (MemoryStream memoryStream = new())
-        using (CryptoStream crypto = new(memoryStream, transform, CryptoStreamMode.Write))
-        using (StreamWriter writer = new(crypto))
+        // nonce | tag | ciphertext
+        var plain = System.Text.Encoding.UTF8.GetBytes(cookie);
+        var encrypted = new byte[nonceSize + tagSize + plain.Length];
+        RandomNumberGenerator.Fill(encrypted.AsSpan(0, nonceSize));
+        using (var gcm = new AesGcm(key, tagSize))
         {
-            writer.Write(cookie);
-            writer.Close();
-            encrypted = memoryStream.ToArray();
+            gcm.Encrypt(encrypted.AsSpan(0, nonceSize), plain, encrypted.AsSpan(nonceSize + tagSize), encrypted.AsSpan(nonceSize, tagSize));
         }
         return outerId + "-" + Convert.ToBase64String(encrypted);
     }
@@ -188,13 +189,13 @@ internal partial class SamlCookie : Cookie
         var cipherText = cookieVal[valStart..];
 
         string cookieVal_;
-        // Decrypt.
-        using (var transform = aes.CreateDecryptor())
-        using (MemoryStream memoryStream = new(Convert.FromBase64String(cipherText)))
-        using (CryptoStream crypto = new(memoryStream, transform, CryptoStreamMode.Read))
-        using (StreamReader reader = new(crypto))
+        // Decrypt; a short or changed cookie throws.
+        var sealedBytes = Convert.FromBase64String(cipherText);
+        var plain = new byte[sealedBytes.Length - nonceSize - tagSize];
+        using (var gcm = new AesGcm(key, tagSize))
         {
-            cookieVal_ = reader.ReadToEnd();
+            gcm.Decrypt(sealedBytes.AsSpan(0, nonceSize), sealedBytes.AsSpan(nonceSize + tagSize), sealedBytes.AsSpan(nonceSize, tagSize), plain);
+            cookieVal_ = System.Text.Encoding.UTF8.GetString(plain);
         }
 
         if (!cookieVal_.StartsWith(innerId + "-", StringComparison.Ordinal))

@@ -591,6 +591,7 @@ async function validateX(form) {
     let validUntil;
     cookies.forEach((cookie) => {
       let capture = /SSORENEW=(\d+)/.exec(cookie);
+      if (capture) validUntil = capture[1];
     });
     const requireStrict = requireReload.includes(form.id);
     if ((!validUntil || Date.now() >= parseInt(validUntil) * 1000 - 5000) ||

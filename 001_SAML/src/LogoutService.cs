@@ -136,7 +136,7 @@ internal class LogoutService
         return request;
     }
 
-    private void HandleLogoutResponse(Saml.LogoutResponseType_LogoutResponse response, int idpIndex, bool verifySignature = false)
+    private bool HandleLogoutResponse(Saml.LogoutResponseType_LogoutResponse response, int idpIndex, bool verifySignature = false)
     {
         // The profile is chosen from the response itself, then it must equal the index of the
         // route it arrived on; otherwise one IdP could complete another IdP's logout.
@@ -148,11 +148,8 @@ internal class LogoutService
             throw new InvalidDocumentException("Logout response doesn't correspond to a request from the SP.");
         }
 
-        // The boolean result is discarded, so a non-Success status is only logged and the caller
-        // still redirects as if logout succeeded.
-        VerifyLogoutResponse(response, _conf.IdpProfiles[idpIndex], verifySignature);
-
-        return;
+        // False when the IdP answered with a status other than Success.
+        return VerifyLogoutResponse(response, _conf.IdpProfiles[idpIndex], verifySignature);
     }
 
     private static bool VerifyLogoutResponse(
@@ -324,8 +321,8 @@ internal class LogoutService
                 case SamlHttpMessageKind.SamlResponse:
                     var response = Saml.LogoutResponseType_LogoutResponse.DeserializeUnchecked(xr);
 
-                    logoutService.HandleLogoutResponse(response, _idpIndex, verifySignature);
-                    context.RedirectLogout(conf.WaLogonUrl, "Logout successfully.");
+                    context.RedirectLogout(conf.WaLogonUrl, logoutService.HandleLogoutResponse(response, _idpIndex, verifySignature)
+                        ? "Logout successfully." : "Logout was refused by the identity provider.");
                     return;
 
                 case SamlHttpMessageKind.SamlRequest:

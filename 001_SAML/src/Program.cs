@@ -34,9 +34,8 @@ public class Program
         var version = Assembly.GetEntryAssembly().GetName().Version;
         var attrs = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion.Split("+");
         // Takes the first 8 characters after the last '+' of the informational version, or of the
-        // whole string if it has no '+'. A part shorter than 8 characters throws here, before
-        // logging is set up.
-        var commit = attrs.Last()[..8];
+        // whole string if it has no '+'; a shorter part is taken whole.
+        var commit = attrs.Last()[..Math.Min(8, attrs.Last().Length)];
 
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 
@@ -222,7 +221,8 @@ public class Program
             else
             {
                 tcpClientSample = new SsoTcpguiClient(samlConfig, samlConfig.SsoUser);    // create temporarily
-                tcpClientSample.Init(out var error);
+                // A refused login leaves the client unregistered, so the service runs in safe mode.
+                if (!tcpClientSample.Init(out var error)) tcpClientSample = null;
             }
 
             //------------------------------------------------------------------

@@ -272,7 +272,7 @@ namespace SAML
         /// Setup details for the IdP administrator. Only enabled profiles are listed, and an empty
         /// SpSloUrl is shown as "disabled".
         /// </summary>
-        internal static async void OnSetup(HttpContext ctx, SamlConfig conf)
+        internal static async Task OnSetup(HttpContext ctx, SamlConfig conf)
         {
 
             var resp = new Dictionary<string, object>

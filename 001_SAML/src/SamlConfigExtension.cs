@@ -24,6 +24,8 @@ internal static class SamlConfigExtension
                 }
                 return null;
             }
+            // A relative referrer has no Query of its own; it is read against WaUrl.
+            if (!referrer.IsAbsoluteUri) referrer = new Uri(conf.WaUri, referrer);
 
             var refererQuery = HttpUtility.ParseQueryString(referrer.Query);
             string? logonValue = refererQuery["LOGON"];

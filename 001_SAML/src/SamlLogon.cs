@@ -154,7 +154,7 @@ internal class SamlLogon
 
 
         int sessionTimeout = config.SessionTimeout;
-        DateTimeOffset validUntil = notOnOrAfter != null
+        DateTimeOffset validUntil = notOnOrAfter == null
                 ? DateTimeOffset.UtcNow.AddMinutes(sessionTimeout)
                 : new(notOnOrAfter.Value);
 

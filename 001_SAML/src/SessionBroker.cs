@@ -18,7 +18,7 @@ class SessionBroker(
     SessionManager sessionManager,
     LogoutService logoutService
 ) {
-    internal static async void OnLogCheck(HttpContext context, SessionBroker broker) {
+    internal static async Task OnLogCheck(HttpContext context, SessionBroker broker) {
         bool debug = false;
         bool strict = context.Request.Query.ContainsKey("STRICT");
         IPAddress? ip = context.Connection.RemoteIpAddress;
@@ -55,7 +55,7 @@ class SessionBroker(
                 valid = DateTimeOffset.Now < validityDate && generation == ssoClient.Generation;
             }
             if (valid) {
-                await response.WriteAsJsonAsync(new { valid = false });
+                await response.WriteAsJsonAsync(new { valid = true });
                 return;
             }
         }
@@ -89,7 +89,7 @@ class SessionBroker(
         newSsoRenew.AppendInto(response.Cookies);
         await response.WriteAsJsonAsync(new { x = newToken, newCert = samlCookie.Value, n = true });
     }
-    internal static async void OnBrokerApi(HttpContext context, SessionBroker broker) {
+    internal static async Task OnBrokerApi(HttpContext context, SessionBroker broker) {
         LogonInfo? info;
         int statusCode = StatusCodes.Status200OK;
         try {
@@ -97,6 +97,7 @@ class SessionBroker(
         } catch (Exception ex) {
             Log.Error("An error encountered: {msg}", ex.Message);
             Log.Debug("{ex}", ex);
+            context.Response.StatusCode = StatusCodes.Status500InternalServerError;
             return;
         }
         if (info == null) {

@@ -17,9 +17,9 @@ public class SpMetadata
 
 
     /// <summary>
-    /// async void: exceptions thrown by the write cannot be awaited by the caller.
+    /// Returns the write's task, so the route awaits it before the response completes.
     /// </summary>
-    internal static async void OnMetadata(HttpContext context, SpMetadata metadata)
+    internal static async Task OnMetadata(HttpContext context, SpMetadata metadata)
     {
         context.Response.ContentType = "text/xml";
         await context.Response.WriteAsync(metadata.SignedXmlString);

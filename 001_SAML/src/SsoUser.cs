@@ -6,25 +6,36 @@ namespace SAML
 
     /// <summary>
     /// Service-account credentials. SsoUser.file holds the IV followed by the AES ciphertext of
-    /// this object as JSON.
+    /// this object as JSON, under the key in SsoUser.key.
     /// </summary>
     public class SsoUser
     {
         private static readonly byte[] key = InitializeSecretKey();
+        private static readonly string keyFile = Path.Combine(DataDir, "SsoUser.key");
 
         /// <summary>
-        ///     Initializes a reproducible secret key to encrypt the email and password stored in SsoUser.file.
-        ///     Despite technically a list member can find out about the key by
-        ///     looking into the DLL,
-        ///     it might provide some protection to the password from those with access to the file system
+        ///     Initializes the reproducible secret key that SsoUser.file was encrypted with before
+        ///     data/SsoUser.key existed. It is used only to read such a file, which is then written
+        ///     again under a random key, as anyone with the DLL can reproduce this one.
         /// </summary>
         private static byte[] InitializeSecretKey()
         {
-            // The fixed seed gives the same 16 bytes (an AES-128 key) on every run, so a file
-            // written by one run can be read by the next.
+            // The fixed seed gives the same 16 bytes (an AES-128 key) on every run.
             Random rnd = new(84);
             var bytes = new byte[16];
             rnd.NextBytes(bytes);
+            return bytes;
+        }
+
+        /// <summary>
+        ///     The random AES-128 key of this installation, kept in data/SsoUser.key beside the file;
+        ///     made on the first save and reused after.
+        /// </summary>
+        private static byte[] SecretKey()
+        {
+            if (File.Exists(keyFile)) return File.ReadAllBytes(keyFile);
+            var bytes = RandomNumberGenerator.GetBytes(16);
+            File.WriteAllBytes(keyFile, bytes);
             return bytes;
         }
         public required string Email { get; set; }
@@ -51,7 +62,7 @@ namespace SAML
                 // behind.
                 using var fileStream = new FileStream(file, File.Exists(file) ? FileMode.Truncate : FileMode.OpenOrCreate);
                 using var aes = Aes.Create();
-                aes.Key = key;
+                aes.Key = SecretKey();
 
                 // Write IV to the file (needed for decryption)
                 fileStream.Write(aes.IV.AsSpan());
@@ -77,7 +88,9 @@ namespace SAML
         /// <param name="file">The path and file name of the file where the SSO User was saved</param>
         internal static SsoUser FromFile(string file)
         {
-            using var fileStream = new FileStream(file, FileMode.Open);
+            // Read whole, so the file is closed when a legacy file is written again below.
+            using var fileStream = new MemoryStream(File.ReadAllBytes(file));
+            bool legacy = !File.Exists(keyFile);
             using var aes = Aes.Create();
             // The IV length matches the AES block size, 16 bytes.
             var iv = new byte[aes.IV.Length];
@@ -85,7 +98,7 @@ namespace SAML
             // Read IV from the file (needed for decryption)
             fileStream.ReadExactly(iv.AsSpan());
 
-            using var cryptoStream = new CryptoStream(fileStream, aes.CreateDecryptor(key, iv), CryptoStreamMode.Read);
+            using var cryptoStream = new CryptoStream(fileStream, aes.CreateDecryptor(legacy ? key : SecretKey(), iv), CryptoStreamMode.Read);
             using var reader = new StreamReader(cryptoStream);
 
             // A JSON null becomes a JsonException. A wrong key or damaged file also throws, and
@@ -93,6 +106,7 @@ namespace SAML
             var result = JsonSerializer.Deserialize<SsoUser>(reader.ReadToEnd()) ?? throw new JsonException();
             // Marks credentials that came from disk.
             result.IsSaved = true;
+            if (legacy) ToFile(result, file);
 
             return result;
         }

@@ -6,11 +6,11 @@ internal static class StringUtils
 {
     internal static string FirstLine(this string str)
     {
-        // Text with no line break returns "<empty>", even when it is not empty.
+        // Text with no line break is its own first line; only empty text returns "<empty>".
         int i = str.IndexOfAny(new[] {'\r', '\n'});
         if (i < 0)
         {
-            return "<empty>";
+            return str.Length == 0 ? "<empty>" : str;
         }
         else return str[..i];
     }

@@ -279,6 +279,9 @@ internal class TcpguiClient(string host, int port, string user, string password,
         // then the body.
         int responseStatusCode = stream.ReadInt32(dataToReceive);
         if (responseStatusCode != 0) {
+            // The rest of this reply is left unread, so the connection is dropped and the next
+            // request starts on a new one.
+            ResetClient();
             throw new XException($"TCPGUI Protocol Error with bad return code: {responseStatusCode}");
         }
 
@@ -294,13 +297,15 @@ internal class TcpguiClient(string host, int port, string user, string password,
             Log.Debug("TCPGUI {length} bytes to read: {ms} ms", expectedRead, sw.ElapsedMilliseconds);
         }
         sw.Start();
+        // One decoder for the whole body keeps a UTF-8 character split across chunks whole.
+        var decoder = Encoding.UTF8.GetDecoder();
+        var chars = new char[Encoding.UTF8.GetMaxCharCount(dataToReceive.Length)];
         while (expectedRead > 0) {
-            // Reads in chunks no larger than the 4096-byte buffer; a UTF-8 character split across
-            // chunks decodes as replacement characters.
+            // Reads in chunks no larger than the 4096-byte buffer.
             int nextLen = Math.Min(dataToReceive.Length, expectedRead);
             stream.ReadExactly(dataToReceive, 0, nextLen);
             expectedRead -= nextLen;
-            responseBuilder.Append(Encoding.UTF8.GetString(dataToReceive[..nextLen]));
+            responseBuilder.Append(chars, 0, decoder.GetChars(dataToReceive, 0, nextLen, chars, 0, expectedRead == 0));
             sw.Stop();
             if ((debugFlags & DebugFlags.LOG_TCPGUI_PERF) == DebugFlags.LOG_TCPGUI_PERF) {
                 Log.Debug("TCPGUI {bytes} bytes read: {ms} ms", nextLen, sw.ElapsedMilliseconds);
@@ -320,11 +325,13 @@ internal class TcpguiClient(string host, int port, string user, string password,
 
         int totalRead;
         int nRead = 0;
+        var decoder = Encoding.UTF8.GetDecoder();
+        var chars = new char[Encoding.UTF8.GetMaxCharCount(dataToReceive.Length)];
         // There is no framing in plain mode: the reply ends when no more data is immediately
         // available.
         while ((totalRead = stream.Read(dataToReceive, 0, dataToReceive.Length)) > 0) {
             nRead += totalRead;
-            responseBuilder.Append(Encoding.UTF8.GetString(dataToReceive[..totalRead]));
+            responseBuilder.Append(chars, 0, decoder.GetChars(dataToReceive, 0, totalRead, chars, 0, false));
             if (!stream.DataAvailable) {
                 break;
             }

@@ -29,6 +29,8 @@ public sealed class TcpguiServer : IDisposable
         ["WWW:LOGIN-SSO"] = ["Login Page - SSO"],
     };
     public TimeSpan TokenLifetime { get; set; }
+    /// <summary>The status word of the next reply, sent once; 0, success, after that.</summary>
+    public int NextStatus;
     public int Restarts { get; private set; }
     public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
 
@@ -72,6 +74,7 @@ public sealed class TcpguiServer : IDisposable
                 if (restart) Restart(client);
                 var body = Encoding.UTF8.GetBytes(reply.Replace("\n", "\r\n"));
                 var head = new byte[8];
+                BinaryPrimitives.WriteInt32BigEndian(head, Interlocked.Exchange(ref NextStatus, 0));
                 BinaryPrimitives.WriteInt32BigEndian(head.AsSpan(4), body.Length);
                 await stream.WriteAsync(head.Concat(body).ToArray());
                 if (restart) return;

@@ -2,6 +2,7 @@ using System.Net;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Web;
+using IdP;
 using Tcpgui;
 
 namespace SAML.Tests;
@@ -30,6 +31,7 @@ public class BrokerTests(Deployment d)
 
         var cookies = d.SignedInCookies("post", "ann@lists.example");
         var plain = d.Get("/saml/broker/logck", cookies);
+        Assert.True(Json(plain).GetProperty("valid").GetBoolean());
         Assert.False(Json(plain).TryGetProperty(flag, out _));
         Assert.False(Deployment.Cookies(plain).ContainsKey("SAMLTOKEN"));
 
@@ -58,6 +60,9 @@ public class BrokerTests(Deployment d)
         var token = d.Lsv.Tokens.Single(t => t.Value.User == "bob@lists.example").Key;
         Assert.Equal($"http://lists.example/scripts/wa.exe?A0=LIST1&X={token}&Y=bob%40lists.example",
             Json(d.Get(Api(Page), cookies)).GetProperty("redirect").GetString());
+        // A relative page URL is read against WaUrl.
+        Assert.Equal($"http://lists.example/scripts/wa.exe?A0=LIST1&X={token}&Y=bob%40lists.example",
+            Json(d.Get(Api("?A0=LIST1&X=old"), cookies)).GetProperty("redirect").GetString());
 
         d.Lsv.Tokens.Clear();
         var renewal = d.Get(Api(Page), cookies);
@@ -84,9 +89,18 @@ public class BrokerTests(Deployment d)
         var cookies = d.SignedInCookies("post", "cat@lists.example");
         Assert.Equal(HttpStatusCode.BadRequest, d.Get("/saml/broker/api", cookies).StatusCode);
 
-        using (var lsv = new TcpguiServer(0, Deployment.Postmaster, "secret", TimeSpan.FromMinutes(14)))
-        using (var expiring = d.Another(lsv, "\"SessionTimeout\": 0,"))
-            Reset(d.Get(Api(Page), d.SignedInCookies("post", "cat@lists.example", expiring), on: expiring));
+        // The session ends at the IdP's NotOnOrAfter.
+        var until = DateTime.UtcNow.AddSeconds(3);
+        var brief = d.Post("/saml/post", [new("SAMLResponse", d.PostIdp.Response(new SignOn("b" + Guid.NewGuid().ToString("N"),
+            d.Service.Url + "/saml/post", "cat@lists.example") { NotOnOrAfter = until }))]);
+        Assert.StartsWith("http://lists.example/scripts/wa.exe?INDEX&X=", Deployment.Location(brief));
+        Thread.Sleep(until - DateTime.UtcNow + TimeSpan.FromSeconds(0.5));
+        Reset(d.Get(Api(Page), Deployment.CookieHeader(brief)));
+
+        // A reply with a failure status drops the connection, so the next check is answered afresh.
+        d.Lsv.NextStatus = 1;
+        Assert.Equal(HttpStatusCode.ServiceUnavailable, d.Get("/saml/broker/logck?STRICT", cookies).StatusCode);
+        Assert.True(Json(d.Get("/saml/broker/logck?STRICT", cookies)).GetProperty("valid").GetBoolean());
 
         var down = new TcpguiServer(0, Deployment.Postmaster, "secret", TimeSpan.FromMinutes(14));
         using var other = d.Another(down);

@@ -114,19 +114,22 @@ public sealed class Deployment : IDisposable
     }
 
     /// <summary>The cookie header a browser sends back after a sign-on.</summary>
-    public string SignedInCookies(string profile, string email, Service? on = null)
-        => string.Join("; ", Cookies(SignOn(profile, email, on: on)).Where(c => c.Value != "").Select(c => $"{c.Key}={c.Value}"));
+    public string SignedInCookies(string profile, string email, Service? on = null) => CookieHeader(SignOn(profile, email, on: on));
+
+    /// <summary>The cookie header a browser sends back after this answer.</summary>
+    public static string CookieHeader(HttpResponseMessage response)
+        => string.Join("; ", Cookies(response).Where(c => c.Value != "").Select(c => $"{c.Key}={c.Value}"));
 
     /// <summary>
     /// Another service in full mode beside the first, with the same profiles, against its own
     /// TCPGUI stand-in and with its SSO user in the settings.
     /// </summary>
-    public Service Another(TcpguiServer lsv, string extra = "")
+    public Service Another(TcpguiServer lsv)
     {
         lsv.Passwords["sso@lists.example"] = "sso-secret";
         lsv.Syscfg["LOGIN_AS_ALLOWED_USERS"] = "sso@lists.example";
         var service = new Service();
-        service.WriteSettings($"\"TcpguiPort\": {lsv.Port}, \"SsoUser\": \"sso@lists.example\", \"SsoUserAuth\": \"sso-secret\", {extra}", Profiles());
+        service.WriteSettings($"\"TcpguiPort\": {lsv.Port}, \"SsoUser\": \"sso@lists.example\", \"SsoUserAuth\": \"sso-secret\",", Profiles());
         Assert.True(service.Start(), service.Output.ToString());
         return service;
     }

@@ -59,6 +59,14 @@ public class MergeTests : IDisposable
         Assert.True(FullMode());
         Assert.Contains(lsv.Tokens.Values, login => login.User == user);
         Assert.Equal(1, lsv.Restarts);
+
+        // The file is sealed with this folder's own key: copied alone, it starts no other service.
+        using var other = new Service();
+        other.WriteSettings($"\"TcpguiPort\": {lsv.Port},");
+        Directory.CreateDirectory(Path.Combine(other.Dir, "data"));
+        File.Copy(Path.Combine(service.Dir, "data", "SsoUser.file"), Path.Combine(other.Dir, "data", "SsoUser.file"));
+        Assert.True(other.Start(), other.Output.ToString());
+        Assert.Equal(HttpStatusCode.NotFound, other.Http.GetAsync(other.Url + "/saml/broker/logck").Result.StatusCode);
     }
 
     [Fact]
@@ -84,13 +92,15 @@ public class MergeTests : IDisposable
     public void UpdateFromACommandLinePathKeepsSiteLinesAndTheFile()
     {
         Settings();
-        lsv.SiteTemplates["WWW:JS-GLOBAL"] = ["site line", Region, "+IM OLD", "+* END-SSO"];
+        // A line longer than one 4096-byte read, its two-byte characters split between reads.
+        var wide = new string('é', 3000);
+        lsv.SiteTemplates["WWW:JS-GLOBAL"] = ["site line", wide, Region, "+IM OLD", "+* END-SSO"];
         var merge = Path.Combine(service.Dir, "elsewhere.json");
         Merge("UPDATE");
         File.Move(MergePath, merge);
 
         Assert.True(service.Start("samlsettings.json", merge), service.Output.ToString());
-        Assert.Equal("site line", Site("JS-GLOBAL")[0]);
+        Assert.Equal(["site line", wide], Site("JS-GLOBAL")[..2]);
         Assert.Equal(["+IM JS-SSO"], Site("JS-GLOBAL").Where(line => line.StartsWith("+IM")));
         Assert.True(lsv.SiteTemplates.ContainsKey("WWW:JS-SSO"));
         Assert.True(File.Exists(merge));
