@@ -9,13 +9,13 @@ namespace SAML.Protocol;
 [NamespaceBinding("saml", NamespaceProvider.NS_saml)]
 internal class AssertionType : SamlBaseType
 {
+    internal required IssuerType Issuer { get; init; }
+
     internal SubjectType? Subject { get; init; }
 
     internal XmlElement? Conditions { get; init; }
 
     internal XmlElement? Advice { get; init; }
-
-    internal required IssuerType Issuer { get; init; }
 
     [XmlElement] internal AttributeStatementType? AttributeStatement { get; init; }
 }

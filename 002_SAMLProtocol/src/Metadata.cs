@@ -48,7 +48,7 @@ internal class Idp_EntityDescriptorType : _EntityDescriptorType
 
 internal class RoleDescriptorType
 {
-    [XmlElement("ID")] internal string? Id { get; init; }
+    [XmlAttribute("ID")] internal string? Id { get; init; }
 
     /// <summary>
     /// Defaults to the SAML 2.0 protocol namespace.

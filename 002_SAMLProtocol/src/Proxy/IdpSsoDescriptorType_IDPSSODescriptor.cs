@@ -25,9 +25,8 @@ public class IdpSsoDescriptorType_IDPSSODescriptor : SsoDescriptorType
 
     protected IdpSsoDescriptorType_IDPSSODescriptor(XmlElement carrier) : base(carrier)
     {
-        // Reading an element without the attribute writes false into it, so deserializing changes
-        // the document.
-        if (!Carrier_.HasAttribute("WantAuthnRequestsSigned")) WantAuthnRequestsSigned = false;
+        // A parsed element is left as it is, so signed metadata still verifies; the getter reads
+        // a missing attribute as false.
     }
 
     [System.Diagnostics.CodeAnalysis.SetsRequiredMembers]
@@ -44,8 +43,8 @@ public class IdpSsoDescriptorType_IDPSSODescriptor : SsoDescriptorType
     public bool WantAuthnRequestsSigned
     {
         // Parsed with XmlConvert, so only "true", "false", "1" or "0" are accepted; anything else
-        // throws a FormatException.
-        get => Carrier_.HasAttribute("WantAuthnRequestsSigned") ? XmlConvert.ToBoolean(Carrier_.GetAttribute("WantAuthnRequestsSigned")) : throw new Seriously.Proxy.MissingProxyMemberException("Required attribute \"WantAuthnRequestsSigned\" is missing!");
+        // throws a FormatException. A missing attribute is false, the schema's default.
+        get => Carrier_.HasAttribute("WantAuthnRequestsSigned") && XmlConvert.ToBoolean(Carrier_.GetAttribute("WantAuthnRequestsSigned"));
         init => Carrier_.SetAttribute("WantAuthnRequestsSigned", XmlConvert.ToString(value));
     }
 
@@ -67,9 +66,7 @@ public class IdpSsoDescriptorType_IDPSSODescriptor : SsoDescriptorType
 
     public IEnumerable<EndpointType_NameIDMappingSerivce> NameIdMappingSerivces
     {
-        // The tag spelled "NameIDMappingSerivce" is what is searched and appended, so elements
-        // with any other spelling are not found.
-        get => Carrier_.GetElementsByTagName("NameIDMappingSerivce", "urn:oasis:names:tc:SAML:2.0:metadata").OfType<XmlElement>().Select(element128 => element128 is XmlElement element ? new EndpointType_NameIDMappingSerivce(element, out _) : throw new Seriously.Proxy.MissingProxyMemberException("Required element \"NameIDMappingSerivce\" is missing!"));
+        get => Carrier_.GetElementsByTagName("NameIDMappingService", "urn:oasis:names:tc:SAML:2.0:metadata").OfType<XmlElement>().Select(element128 => element128 is XmlElement element ? new EndpointType_NameIDMappingSerivce(element, out _) : throw new Seriously.Proxy.MissingProxyMemberException("Required element \"NameIDMappingService\" is missing!"));
         init
         {
             foreach (var item in value)

@@ -152,8 +152,7 @@ public class _EntityDescriptorType : Signable
 public class SpSsoDescriptorType_SPSSODescriptor : SsoDescriptorType
 {
     /// <summary>
-    /// Wraps the document root as an SP descriptor; the protected constructor then writes the two
-    /// signing defaults if they are missing.
+    /// Wraps the document root as an SP descriptor, leaving it as it is.
     /// </summary>
     public static SpSsoDescriptorType_SPSSODescriptor DeserializeUnchecked(XmlReader reader)
     {
@@ -165,16 +164,11 @@ public class SpSsoDescriptorType_SPSSODescriptor : SsoDescriptorType
     }
 
     /// <summary>
-    /// Runs on every wrap, including parsed input, so wrapping a document adds any missing signing
-    /// attributes to it.
+    /// Runs on every wrap, including parsed input, which it leaves unchanged; the getters read a
+    /// missing signing flag as false, the schema's default.
     /// </summary>
     protected SpSsoDescriptorType_SPSSODescriptor(XmlElement carrier) : base(carrier)
     {
-        // Here, we use the default value if the attribute is missing.
-        if (!Carrier_.HasAttribute("WantAssertionsSigned")) WantAssertionsSigned = true;
-        // With these defaults in place the strict getters below do not throw for metadata that
-        // leaves the flags out.
-        if (!Carrier_.HasAttribute("AuthnRequestsSigned")) AuthnRequestsSigned = false;
     }
 
     /// <summary>
@@ -188,32 +182,27 @@ public class SpSsoDescriptorType_SPSSODescriptor : SsoDescriptorType
     /// </summary>
     public SpSsoDescriptorType_SPSSODescriptor(XmlDocument doc) : this(carrier: doc.CreateElement(prefix: "md", localName: "SPSSODescriptor", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata"))
     {
-        // Here, we set the default value if the attribute is missing.
+        // A new descriptor asks for signed assertions and states both flags.
         if (!Carrier_.HasAttribute("WantAssertionsSigned")) WantAssertionsSigned = true;
-        // This is already done by the constructor this one chains to, so both attributes are
-        // present before the body runs.
         if (!Carrier_.HasAttribute("AuthnRequestsSigned")) AuthnRequestsSigned = false;
     }
 
     /// <summary>
-    /// Boolean value that indicates whether the assertions received by this service provider are required to be signed. If the attribute is missing, it is set to true.
+    /// Boolean value that indicates whether the assertions received by this service provider are required to be signed. If the attribute is missing, it is false.
     /// </summary>
     public bool WantAssertionsSigned
     {
         // XmlConvert accepts only true, false, 1 or 0; any other text throws a FormatException.
-        get => Carrier_.HasAttribute("WantAssertionsSigned") ? XmlConvert.ToBoolean(Carrier_.GetAttribute("WantAssertionsSigned"))
-                                                              : throw new MissingProxyMemberException(message: "Required attribute \"WantAssertionsSigned\" is missing!");
+        get => Carrier_.HasAttribute("WantAssertionsSigned") && XmlConvert.ToBoolean(Carrier_.GetAttribute("WantAssertionsSigned"));
         init => Carrier_.SetAttribute("WantAssertionsSigned", XmlConvert.ToString(value));
     }
 
     /// <summary>
-    /// Boolean value that specifies whether the AuthnRequest messages sent by this service provider will be signed. If the attribute is missing, it is set to false.
+    /// Boolean value that specifies whether the AuthnRequest messages sent by this service provider will be signed. If the attribute is missing, it is false.
     /// </summary>
     public bool AuthnRequestsSigned
     {
-        // A missing attribute throws, but the constructors normally supply false first.
-        get => Carrier_.HasAttribute("AuthnRequestsSigned") ? XmlConvert.ToBoolean(Carrier_.GetAttribute("AuthnRequestsSigned"))
-                                                             : throw new MissingProxyMemberException(message: "Required attribute \"AuthnRequestsSigned\" is missing!");
+        get => Carrier_.HasAttribute("AuthnRequestsSigned") && XmlConvert.ToBoolean(Carrier_.GetAttribute("AuthnRequestsSigned"));
         init => Carrier_.SetAttribute("AuthnRequestsSigned", XmlConvert.ToString(value));
     }
 

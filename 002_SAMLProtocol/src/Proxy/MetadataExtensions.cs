@@ -149,10 +149,8 @@ public class IndexedEndpointType_AssertionConsumerService : EndpointType
     /// </summary>
     public bool IsDefault
     {
-        // Unlike the SP flags, isDefault is never defaulted, so reading it from an element that
-        // leaves it out throws.
-        get => Carrier_.HasAttribute("isDefault") ? XmlConvert.ToBoolean(Carrier_.GetAttribute("isDefault"))
-                                                   : throw new MissingProxyMemberException(message: "Required attribute \"isDefault\" is missing!");
+        // isDefault is optional: an element that leaves it out is not the default.
+        get => Carrier_.HasAttribute("isDefault") && XmlConvert.ToBoolean(Carrier_.GetAttribute("isDefault"));
         // Written as true or false.
         init => Carrier_.SetAttribute("isDefault", XmlConvert.ToString(value));
     }
@@ -202,16 +200,11 @@ public class RoleDescriptorType : Seriously.Proxy.Proxy
     /// <inheritdoc cref="AccessorDeclaration_OptionalAttribute"/>
     public string? Id
     {
-        // Reads ID as a child element in the metadata namespace, not as an attribute, and returns
-        // its text.
-        get => Carrier_["ID", "urn:oasis:names:tc:SAML:2.0:metadata"]?.InnerText;
-        // Each set appends a new ID element; null adds nothing.
-        init => value?.Also(it =>
-                            {
-                                var element = Carrier_.OwnerDocument.CreateElement(prefix: "md", localName: "ID", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata");
-                                element.InnerText = it;
-                                Carrier_.AppendChild(element);
-                            });
+        // ID is an attribute of the role descriptor; null leaves it absent.
+        get => Carrier_.HasAttribute("ID")
+                   ? Carrier_.GetAttribute("ID")
+                   : null;
+        init => value?.Also(it => Carrier_.SetAttribute("ID", it));
     }
 
     /// <inheritdoc cref="AccessorDeclaration_MandatoryAttribute"/>
@@ -389,8 +382,7 @@ public class EndpointType_SingleSignOnService : EndpointType
 public class EndpointType_NameIDMappingSerivce : EndpointType
 {
     /// <summary>
-    /// Returns null when the document has no root element; the element name is NameIDMappingSerivce
-    /// as spelled.
+    /// Returns null when the document has no root element.
     /// </summary>
     public static EndpointType_NameIDMappingSerivce? Deserialize(XmlReader reader)
     {
@@ -408,7 +400,7 @@ public class EndpointType_NameIDMappingSerivce : EndpointType
     /// <summary>
     /// Instantiates a new instance of this type that is bound to the created XML element.
     /// </summary>
-    public EndpointType_NameIDMappingSerivce(XmlDocument doc) : base(doc, doc.CreateElement(prefix: "md", localName: "NameIDMappingSerivce", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata"))
+    public EndpointType_NameIDMappingSerivce(XmlDocument doc) : base(doc, doc.CreateElement(prefix: "md", localName: "NameIDMappingService", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata"))
     { }
 }
 

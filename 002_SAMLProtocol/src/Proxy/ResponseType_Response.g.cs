@@ -46,7 +46,8 @@ public class ResponseType_Response : StatusResponseType
         {
             (value)?.Also(it =>
             {
-                Carrier_.AppendChild(it.Carrier_);
+                var __imported = it.Carrier_.OwnerDocument == Carrier_.OwnerDocument ? it.Carrier_ : Carrier_.OwnerDocument.ImportNode(it.Carrier_, true);
+                Carrier_.AppendChild(__imported);
             });
         }
     }
