@@ -34,6 +34,8 @@ internal class TcpguiClient(string host, int port, string user, string password,
     private TcpClient? _client = null!;
     private string token = "";
     private byte[] dataToReceive = new byte[4096];
+    // Decoded text of one read of dataToReceive; shared under the same lock.
+    private char[] charsReceived = new char[Encoding.UTF8.GetMaxCharCount(4096)];
     private int generation = default;
     public int Generation => generation;
     private readonly object _lock = new object();
@@ -299,13 +301,12 @@ internal class TcpguiClient(string host, int port, string user, string password,
         sw.Start();
         // One decoder for the whole body keeps a UTF-8 character split across chunks whole.
         var decoder = Encoding.UTF8.GetDecoder();
-        var chars = new char[Encoding.UTF8.GetMaxCharCount(dataToReceive.Length)];
         while (expectedRead > 0) {
             // Reads in chunks no larger than the 4096-byte buffer.
             int nextLen = Math.Min(dataToReceive.Length, expectedRead);
             stream.ReadExactly(dataToReceive, 0, nextLen);
             expectedRead -= nextLen;
-            responseBuilder.Append(chars, 0, decoder.GetChars(dataToReceive, 0, nextLen, chars, 0, expectedRead == 0));
+            responseBuilder.Append(charsReceived, 0, decoder.GetChars(dataToReceive, 0, nextLen, charsReceived, 0, expectedRead == 0));
             sw.Stop();
             if ((debugFlags & DebugFlags.LOG_TCPGUI_PERF) == DebugFlags.LOG_TCPGUI_PERF) {
                 Log.Debug("TCPGUI {bytes} bytes read: {ms} ms", nextLen, sw.ElapsedMilliseconds);
@@ -326,12 +327,11 @@ internal class TcpguiClient(string host, int port, string user, string password,
         int totalRead;
         int nRead = 0;
         var decoder = Encoding.UTF8.GetDecoder();
-        var chars = new char[Encoding.UTF8.GetMaxCharCount(dataToReceive.Length)];
         // There is no framing in plain mode: the reply ends when no more data is immediately
         // available.
         while ((totalRead = stream.Read(dataToReceive, 0, dataToReceive.Length)) > 0) {
             nRead += totalRead;
-            responseBuilder.Append(chars, 0, decoder.GetChars(dataToReceive, 0, totalRead, chars, 0, false));
+            responseBuilder.Append(charsReceived, 0, decoder.GetChars(dataToReceive, 0, totalRead, charsReceived, 0, false));
             if (!stream.DataAvailable) {
                 break;
             }

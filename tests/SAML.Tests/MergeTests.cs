@@ -27,7 +27,7 @@ public class MergeTests : IDisposable
 
     string SsoUser() => lsv.Syscfg["LOGIN_AS_ALLOWED_USERS"];
 
-    bool FullMode() => service.Http.GetAsync(service.Url + "/saml/broker/logck").Result.StatusCode != HttpStatusCode.NotFound;
+    bool FullMode(Service? on = null) => (on ?? service).Http.GetAsync((on ?? service).Url + "/saml/broker/logck").Result.StatusCode != HttpStatusCode.NotFound;
 
     [Fact]
     public void InitRegistersTheSsoUserWritesTheTemplatesAndRestarts()
@@ -66,7 +66,7 @@ public class MergeTests : IDisposable
         Directory.CreateDirectory(Path.Combine(other.Dir, "data"));
         File.Copy(Path.Combine(service.Dir, "data", "SsoUser.file"), Path.Combine(other.Dir, "data", "SsoUser.file"));
         Assert.True(other.Start(), other.Output.ToString());
-        Assert.Equal(HttpStatusCode.NotFound, other.Http.GetAsync(other.Url + "/saml/broker/logck").Result.StatusCode);
+        Assert.False(FullMode(other));
     }
 
     [Fact]
