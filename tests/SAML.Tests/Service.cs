@@ -55,7 +55,7 @@ public sealed class Service : IDisposable
     {
         Stop();
         var info = new ProcessStartInfo("dotnet") { WorkingDirectory = Dir, RedirectStandardOutput = true, RedirectStandardError = true };
-        info.ArgumentList.Add(Path.Combine(Root, "001_SAML", "bin", Config, "net10.0", "SAML.dll"));
+        info.ArgumentList.Add(Path.Combine(Root, "SAML", "bin", Config, "net10.0", "SAML.dll"));
         foreach (var arg in args) info.ArgumentList.Add(arg);
         Process = System.Diagnostics.Process.Start(info)!;
         Process.OutputDataReceived += (_, e) => { lock (Output) Output.WriteLine(e.Data); };
