@@ -18,20 +18,20 @@ namespace SAML;
 /// </summary>
 internal class TcpguiClient(string host, int port, string user, string password, SamlConfig conf, bool isPm = false, bool use1c = true) : IDisposable
 {
-    private string cb = host;
-    private int cc = port;
-    private string cd = user;
-    private string ce = password;
-    SamlConfig cf = conf;
-    private bool cg = isPm;
-    private bool ch = use1c;
+    private string host = host;
+    private int port = port;
+    private string user = user;
+    private string password = password;
+    SamlConfig config = conf;
+    private bool isPm = isPm;
+    private bool use1c = use1c;
 
     private static readonly byte[] enter = [(byte)'\r', (byte)'\n'];
     private static readonly byte[] prelude = Encoding.ASCII.GetBytes("1C\r\n");
     private static readonly byte[] success = Encoding.ASCII.GetBytes("250");
 
     // Share the same underlying TcpClient always.
-    private TcpClient? _client = null!;
+    private TcpClient? _client = null;
     private string token = "";
     private byte[] dataToReceive = new byte[4096];
     // Decoded text of one read of dataToReceive; shared under the same lock.
@@ -76,22 +76,22 @@ internal class TcpguiClient(string host, int port, string user, string password,
     /// </summary>
     /// <param name="stream"></param>
     internal void SetupProtocol(NetworkStream stream) {
-        stream.WriteTimeout = cf.TcpguiTimeout;
-        stream.ReadTimeout = cf.TcpguiTimeout;
+        stream.WriteTimeout = config.TcpguiTimeout;
+        stream.ReadTimeout = config.TcpguiTimeout;
         // Plain mode needs no handshake, so only the timeouts are applied.
-        if (!ch) return;
+        if (!use1c) return;
 
         stream.Write(prelude.AsSpan());
-        int totalRead;
-        int nRead = 0;
+        int bytesRead;
+        int totalRead = 0;
         // Reads until the server pauses; a reply split across a slow gap ends early and is
         // compared on its first three bytes only.
-        while ((totalRead = stream.Read(dataToReceive, nRead, dataToReceive.Length - nRead)) > 0) {
-            nRead += totalRead;
+        while ((bytesRead = stream.Read(dataToReceive, totalRead, dataToReceive.Length - totalRead)) > 0) {
+            totalRead += bytesRead;
             if (!stream.DataAvailable) break;
         }
         if (!dataToReceive.AsSpan(0, 3).SequenceEqual(success)) {
-            string ascii = Encoding.ASCII.GetString(dataToReceive.AsSpan(0, nRead));
+            string ascii = Encoding.ASCII.GetString(dataToReceive.AsSpan(0, totalRead));
             throw new XException($"Protocol Error: {ascii}");
         }
     }
@@ -188,13 +188,13 @@ internal class TcpguiClient(string host, int port, string user, string password,
                         if (Log.IsEnabled(LogEventLevel.Debug) && (debugFlags & DebugFlags.LOG_TCPGUI) == DebugFlags.LOG_TCPGUI) {
                             // Redact the password anyway.
                             string line = string.Join(" ", vectored.Select(Encoding.UTF8.GetString));
-                            if (!cf.Inner.DEBUG_LOG_SHOW_PW) {
+                            if (!config.Inner.DEBUG_LOG_SHOW_PW) {
                                 // Everything from "PW=" to the line end is masked, covering the
                                 // hex password in X-LOGIN.
                                 line = Regex.Replace(line, "PW=.+", "PW=[REDACTED]");
                             }
                             Log.Debug("{method}> {cmd}{suffix}",
-                                ch ? "LCMDX" : "PLAIN",
+                                use1c ? "LCMDX" : "PLAIN",
                                 line.Length >= 160 ? line[..156] : line,
                                 line.Length >= 160 ? " ..." : ""
                             );
@@ -205,8 +205,8 @@ internal class TcpguiClient(string host, int port, string user, string password,
                         }
                         sw.Start();
                         NetworkStream stream = client.GetStream();
-                        stream.WriteTimeout = cf.TcpguiTimeout;
-                        stream.ReadTimeout = cf.TcpguiTimeout;
+                        stream.WriteTimeout = config.TcpguiTimeout;
+                        stream.ReadTimeout = config.TcpguiTimeout;
                         sw.Stop();
                         if ((debugFlags & DebugFlags.LOG_TCPGUI_PERF) == DebugFlags.LOG_TCPGUI_PERF) {
                             Log.Debug("TCPGUI begin network: {ms} ms", sw.ElapsedMilliseconds);
@@ -214,7 +214,7 @@ internal class TcpguiClient(string host, int port, string user, string password,
                         sw.Start();
                         // The whole exchange runs inside the lock because dataToReceive and the
                         // stream are shared across calls.
-                        if (ch) SendTcpgui1C(stream, vectored, responseBuilder, sw);
+                        if (use1c) SendTcpgui1C(stream, vectored, responseBuilder, sw);
                         else SendTcpguiPlain(stream, vectored, responseBuilder);
                         success = true;
                         sw.Stop();
@@ -324,14 +324,12 @@ internal class TcpguiClient(string host, int port, string user, string password,
         }
         stream.Write(enter.AsSpan());
 
-        int totalRead;
-        int nRead = 0;
+        int bytesRead;
         var decoder = Encoding.UTF8.GetDecoder();
         // There is no framing in plain mode: the reply ends when no more data is immediately
         // available.
-        while ((totalRead = stream.Read(dataToReceive, 0, dataToReceive.Length)) > 0) {
-            nRead += totalRead;
-            responseBuilder.Append(charsReceived, 0, decoder.GetChars(dataToReceive, 0, totalRead, charsReceived, 0, false));
+        while ((bytesRead = stream.Read(dataToReceive, 0, dataToReceive.Length)) > 0) {
+            responseBuilder.Append(charsReceived, 0, decoder.GetChars(dataToReceive, 0, bytesRead, charsReceived, 0, false));
             if (!stream.DataAvailable) {
                 break;
             }
@@ -356,15 +354,15 @@ internal class TcpguiClient(string host, int port, string user, string password,
     /// <summary>
     /// Send out multiple commands in WM mode; in Postmaster mode they are sent as POSTMASTER() WM.
     /// </summary>
-    /// <param name="_cmds"></param>
+    /// <param name="commands"></param>
     /// <returns>The LISTSERV response.</returns>
-    internal string SendTcpguiWM(string[] _cmds) {
+    internal string SendTcpguiWM(string[] commands) {
         // Two rounds: if the first is rejected, the token is renewed and the commands are resent;
         // a second rejection throws.
         for (int i = 0; i <= 1; i++) {
-            string mode = cg ? "POSTMASTER() WM:" : "WM:";
+            string mode = isPm ? "POSTMASTER() WM:" : "WM:";
             // The token and mode prefix are rebuilt each round so the renewed token is used.
-            var cmds = _cmds.Prepend($"X-LOGCK {token} {mode}");
+            var cmds = commands.Prepend($"X-LOGCK {token} {mode}");
             string result = SendTcpgui(cmds.Select(Encoding.UTF8.GetBytes).ToArray(), out int _, 3);
             // If it returns OK, the request was accepted.
             if (CheckAuthenticationWM(result)) {
@@ -384,9 +382,9 @@ internal class TcpguiClient(string host, int port, string user, string password,
         throw new XException($"Cannot authenticate via LISTSERV with token: {token}");
     }
 
-    internal void SendTcpguiWMOneshot(string[] _cmds) {
-        string mode = cg ? "POSTMASTER() WM:" : "WM:";
-        var cmds = _cmds.Prepend($"X-LOGCK {token} {mode}");
+    internal void SendTcpguiWMOneshot(string[] commands) {
+        string mode = isPm ? "POSTMASTER() WM:" : "WM:";
+        var cmds = commands.Prepend($"X-LOGCK {token} {mode}");
         try {
             // Sent once without retries, and failures are only logged.
             SendTcpgui(cmds.Select(Encoding.UTF8.GetBytes).ToArray(), out _, 0);
@@ -413,13 +411,13 @@ internal class TcpguiClient(string host, int port, string user, string password,
         }
     }
 
-    internal string LoginAs(string asUser, out DateTimeOffset validUtils, out int generation) {
+    internal string LoginAs(string asUser, out DateTimeOffset validUntil, out int generation) {
         // The password is hex-encoded so that spaces or special characters cannot break the
         // command line.
-        var hexpw = Convert.ToHexString(Encoding.Default.GetBytes(ce));
-        string response = SendTcpgui($"SSL X-LOGIN {cd} AS {asUser} HEXPW PW={hexpw}", out generation);
+        var hexpw = Convert.ToHexString(Encoding.Default.GetBytes(password));
+        string response = SendTcpgui($"SSL X-LOGIN {user} AS {asUser} HEXPW PW={hexpw}", out generation);
         // The validity window is set locally to 14 minutes from now, not read from the reply.
-        validUtils = DateTimeOffset.Now.AddMinutes(14);
+        validUntil = DateTimeOffset.Now.AddMinutes(14);
         Log.Information("X-LOGIN AS {asUser}", asUser);
         return ParseXLoginResponse(response);
     }
@@ -448,13 +446,13 @@ internal class TcpguiClient(string host, int port, string user, string password,
     }
 
     internal void RenewToken() {
-        var hexpw = Convert.ToHexString(Encoding.Default.GetBytes(ce));
-        string response = SendTcpgui($"SSL X-LOGIN {cd} HEXPW PW={hexpw}", out _);
+        var hexpw = Convert.ToHexString(Encoding.Default.GetBytes(password));
+        string response = SendTcpgui($"SSL X-LOGIN {user} HEXPW PW={hexpw}", out _);
         // The token is stored and then prefixed to every WM command.
         token = ParseXLoginResponse(response).Trim();
-        Log.Information("X-RENEW: {user}", cd);
+        Log.Information("X-RENEW: {user}", user);
         if ((debugFlags & DebugFlags.LOG_TCPGUI) == DebugFlags.LOG_TCPGUI) {
-            Log.Debug("RENEWED - {user}", cd);
+            Log.Debug("RENEWED - {user}", user);
         }
     }
 
@@ -464,10 +462,10 @@ internal class TcpguiClient(string host, int port, string user, string password,
             generation++;
             Log.Information("Re-establish connection with LISTSERV TCPGUI...");
             try {
-                _client = new TcpClient(cb, cc);
+                _client = new TcpClient(host, port);
                 SetupProtocol(_client.GetStream());
             } catch (Exception e) {
-                Log.Warning("Fail to reach LISTSERV TCPGUI at {host}:{port}\n\t{msg}", cb, cc, e.Message);
+                Log.Warning("Fail to reach LISTSERV TCPGUI at {host}:{port}\n\t{msg}", host, port, e.Message);
                 ResetClient();
                 _client = null;
             }
@@ -490,9 +488,9 @@ internal class TcpguiClient(string host, int port, string user, string password,
         if (match.Success) {
             return match.Groups[1].Value;
         } else if (response.StartsWith("***BADPW***", StringComparison.Ordinal)) {
-            throw new InvalidLSVPWException(cd);
+            throw new InvalidLSVPWException(user);
         } else if (response.StartsWith("***NOPW***", StringComparison.Ordinal)) {
-            throw new InvalidLSVPWException(cd);
+            throw new InvalidLSVPWException(user);
         } else if (response.StartsWith("***SSL***", StringComparison.Ordinal)) {
             throw new LSVRequiresSSLException();
         } else {
