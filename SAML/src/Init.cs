@@ -18,8 +18,8 @@ namespace SAML
     class Init(SamlConfig conf, InitMerge merge)
     {
 
-        private SamlConfig bl = conf;
-        private InitMerge bm = merge;
+        private SamlConfig config = conf;
+        private InitMerge initMerge = merge;
         private static readonly string ssoUserFile = SamlConfig.SsoUserFile;
         private const string configInitFile = "saml.merge.json";
         /// <summary>
@@ -48,7 +48,7 @@ namespace SAML
         {
             // A merge override path is used as given and is never deleted below. Only the default
             // file is removed.
-            string initFile = bm.MergeOverride ?? configInitFile;
+            string initFile = initMerge.MergeOverride ?? configInitFile;
             if (!File.Exists(initFile))
             {
                 Serilog.Log.Information("Init file {path} doesn't exist. Skipped.", initFile);
@@ -62,24 +62,24 @@ namespace SAML
             string text = FileUtils.ReadAllTextChecked(initFile);
             Serilog.Log.Information("Found {initFile}. Start processing...", initFile);
 
-            RawInitMerge im;
-            MailAddress ma;
+            RawInitMerge rawMerge;
+            MailAddress mailAddress;
             try
             {
-                im = JsonSerializer.Deserialize<RawInitMerge>(text, JsonUtils.JsonSerializerOptions)
+                rawMerge = JsonSerializer.Deserialize<RawInitMerge>(text, JsonUtils.JsonSerializerOptions)
                     ?? throw new JsonException();
 
                 // IGNORE returns before the email is checked and before any connection, so the
                 // file stays and nothing is changed.
-                if (im.Action == InitAction.IGNORE)
+                if (rawMerge.Action == InitAction.IGNORE)
                 {
                     Serilog.Log.Information("Ignoring {initFile}", initFile);
                     return true;
                 }
 
-                if (!MailAddress.TryCreate(im.Email, out ma))
+                if (!MailAddress.TryCreate(rawMerge.Email, out mailAddress))
                 {
-                    Serilog.Log.Error("Email address is invalid: {addr}", im.Email);
+                    Serilog.Log.Error("Email address is invalid: {addr}", rawMerge.Email);
                     return false;
                 }
             }
@@ -95,7 +95,7 @@ namespace SAML
                 return false;
             }
 
-            TcpguiClient tcpguiPM = new(bl.TcpguiHost, bl.TcpguiPort, ma.Address, im.Password, bl);
+            TcpguiClient tcpguiPM = new(config.TcpguiHost, config.TcpguiPort, mailAddress.Address, rawMerge.Password, config);
 
             try
             {
@@ -107,7 +107,7 @@ namespace SAML
                         "Initialization has not been performed.\r\n    " +
                         "Cannot establish an authenticated connection with LISTSERV ({host}:{port}).\r\n    " +
                         "{ex}", 
-                        bl.TcpguiHost, bl.TcpguiPort, tcpguiEx?.Message);
+                        config.TcpguiHost, config.TcpguiPort, tcpguiEx?.Message);
                     return false;
                 }
 
@@ -117,11 +117,11 @@ namespace SAML
 
                     // Only INIT, INITAUTO and ADDUSER change the service login and so need a
                     // restart. Template-only actions take effect without one.
-                    if (im.Action is InitAction.INITAUTO or InitAction.INIT)
+                    if (rawMerge.Action is InitAction.INITAUTO or InitAction.INIT)
                     {
                         Serilog.Log.Information("Initializing SAML.");
 
-                        if (!CreateSsoUser(bl, tcpguiPM))
+                        if (!CreateSsoUser(config, tcpguiPM))
                             return false;
 
                         // The order of steps matters. CONFIG-SSO and JS-SSO are written before
@@ -132,43 +132,43 @@ namespace SAML
 
                         restartRequired = true;
                     }
-                    else if (im.Action == InitAction.ADDUSER)
+                    else if (rawMerge.Action == InitAction.ADDUSER)
                     {
                         Serilog.Log.Information("Adding SSO user.");
 
                         // With overwrite set, a saved SSO user is replaced by a new login and
                         // password.
-                        if (!CreateSsoUser(bl, tcpguiPM, true))
+                        if (!CreateSsoUser(config, tcpguiPM, true))
                             return false;
 
                         restartRequired = true;
                     }
-                    else if (im.Action == InitAction.UPDATE)
+                    else if (rawMerge.Action == InitAction.UPDATE)
                     {
                         UpdateSsoTemplates(tcpguiPM);
                         UpdateJsGlobalTemplate(tcpguiPM);
                     }
 
-                    else if (im.Action == InitAction.UPDATE_SSO)
+                    else if (rawMerge.Action == InitAction.UPDATE_SSO)
                     {
                         UpdateSsoTemplates(tcpguiPM);
                     }
 
-                    else if (im.Action == InitAction.UPDATE_JS)
+                    else if (rawMerge.Action == InitAction.UPDATE_JS)
                     {
                         UpdateJsGlobalTemplate(tcpguiPM);
                     }
 
-                    else if (im.Action 
+                    else if (rawMerge.Action 
                         is InitAction.REFRESHAUTO
                         or InitAction.REFRESH)
                     {
                         ResetLsvTemplates(tcpguiPM);
-                        if (bl.Inner.MergeUpdateBodyLoginCaptcha)
+                        if (config.Inner.MergeUpdateBodyLoginCaptcha)
                             UpdateBodyLoginCaptchaTemplates(tcpguiPM, revert: true);
                     }
 
-                    if (restartRequired && bl.Inner.AutoRestartLsv)
+                    if (restartRequired && config.Inner.AutoRestartLsv)
                     {
                         Serilog.Log.Information("Triggering LISTSERV restart.");
                         // This is sent last, after all writes, because the server stops on this
@@ -205,7 +205,7 @@ namespace SAML
                     return false;
                 }
 
-                if (bl.KeepSamlMerge)
+                if (config.KeepSamlMerge)
                 {
                     Serilog.Log.Information("{initFile} not deleted (KeepSamlMerge=true).", initFile);
                 }
@@ -213,7 +213,7 @@ namespace SAML
                 {
                     Serilog.Log.Information("Deleting file {initFile}.", initFile);
                     // The override file is never deleted, even though the deletion is logged.
-                    if (bm.MergeOverride == null)
+                    if (initMerge.MergeOverride == null)
                         try
                         {
                             File.Delete(initFile);
@@ -408,21 +408,21 @@ LOGIN_AS_ALLOWED_USERS={conf.SsoUser.Email}
                 Serilog.Log.Error("Recomendations: Make sure that you have LISTSERV 17.5 (or above) and revert the web template CONFIG-SSO to site default.");
             }
 
-            if ((bl.NoLsvLogin && response.Contains("+SE SSO_ENABLED_NOPW 0", StringComparison.Ordinal))
-                || (!bl.NoLsvLogin && response.Contains("+SE SSO_ENABLED_NOPW 1", StringComparison.Ordinal)))
+            if ((config.NoLsvLogin && response.Contains("+SE SSO_ENABLED_NOPW 0", StringComparison.Ordinal))
+                || (!config.NoLsvLogin && response.Contains("+SE SSO_ENABLED_NOPW 1", StringComparison.Ordinal)))
             {
                 SwitchNoLSVLogin(response);
             }
 
             UpdateJsSsoTemplate(pmClient);
 
-            if (bl.Inner.MergeUpdateBodyLoginCaptcha)
+            if (config.Inner.MergeUpdateBodyLoginCaptcha)
             {
                 UpdateBodyLoginCaptchaTemplates(pmClient);
             }
 
             // With no profiles, LOGIN-SSO is left as it is.
-            if (bl.IdpProfiles.Count <= 0)
+            if (config.IdpProfiles.Count <= 0)
                 return;
 
             response = pmClient.SendTcpguiWM("X-GETTPL SITE WWW:LOGIN-SSO");
@@ -431,13 +431,13 @@ LOGIN_AS_ALLOWED_USERS={conf.SsoUser.Email}
             string newTemplate;
             {
                 StringBuilder sb = new();
-                string brokerApi = bl.AppUrl.JoinPath(bl.BrokerRoute + "/api");
+                string brokerApi = config.AppUrl.JoinPath(config.BrokerRoute + "/api");
                 sb.AppendLine($$"""
 Login Page - SSO
 +BB &+IN_LOGOUT;
 <script type="text/javascript">
 if (document.cookie.includes("SSOLOGIN=1") &&&& !document.cookie.includes("SAML_REDIRECTED=1")) {
-window.location.replace("{{bl.AppUrl.JoinPath(bl.BrokerRoute + "/logout")}}");
+window.location.replace("{{config.AppUrl.JoinPath(config.BrokerRoute + "/logout")}}");
 }
 </script>
 +ELSE
@@ -487,7 +487,7 @@ if (document.cookie.includes("SSOLOGIN=1") &&&& $(".error").length == 0) {
                 sb.AppendLine("<div style=\"display: flex; justify-content: center; align-items: center;\">");
                 sb.AppendLine("<table>");
 
-                foreach (var idpProfile in bl.IdpProfiles)
+                foreach (var idpProfile in config.IdpProfiles)
                 {
                     // Disabled profiles get no link, but the table wrapper is still written.
                     if (idpProfile.Enabled)
@@ -556,9 +556,9 @@ if (document.cookie.includes("SSOLOGIN=1") &&&& $(".error").length == 0) {
             else
                 newTpl.AppendLine("JavaScript for SSO".AsSpan());
 
-            string brokerLogck       = bl.AppUrl.JoinPath(bl.BrokerRoute + "/logck");
-            string brokerLogckStrict = bl.AppUrl.JoinPath(bl.BrokerRoute + "/logck?STRICT");
-            string waLogon           = bl.WaLogonUrl;
+            string brokerLogck       = config.AppUrl.JoinPath(config.BrokerRoute + "/logck");
+            string brokerLogckStrict = config.AppUrl.JoinPath(config.BrokerRoute + "/logck?STRICT");
+            string waLogon           = config.WaLogonUrl;
 
             newTpl.AppendLine(ssoPrelude.AsSpan());
 
