@@ -46,14 +46,14 @@ internal class LogonInitiator(int idpIndex, IdpProfile profile, SamlConfig conf)
     {
         SetStartPage(context);
 
-        var (base64, samlId, formHtml) = sp.PrepareAuthnPostRequest(
+        var (base64, sigAlg, signature) = sp.PrepareAuthnPostRequest(
             idpIndex,
             wantSigned, signInXml
         );
 
-        if (samlId != null)
+        if (sigAlg != null)
         {
-            await context.Response.WriteAsync(SamlSP.PreparePostBinding(serviceUrl, base64, samlId, formHtml!));
+            await context.Response.WriteAsync(SamlSP.PreparePostBinding(serviceUrl, base64, sigAlg, signature!));
         }
         else
         {
@@ -78,10 +78,10 @@ internal class LogonInitiator(int idpIndex, IdpProfile profile, SamlConfig conf)
         var ssoFrom = config.SsoStartPage;
         if (referrerUrl != null)
         {
-            var resvolved = config.ResolveReferrerQuery(referrerUrl);
-            if (resvolved != null)
+            var resolved = config.ResolveReferrerQuery(referrerUrl);
+            if (resolved != null)
             {
-                ssoFrom = SessionBroker.RemoveUrlXY(resvolved);
+                ssoFrom = SessionBroker.RemoveUrlXY(resolved);
             }
         }
 

@@ -65,19 +65,19 @@ internal class SamlLogon
     {
         reason = null;
 
-        var requestStream = context.Request;
+        var request = context.Request;
         var remoteIp = context.Connection.RemoteIpAddress;
 
         if ((config.DEBUG_FLAGS & DebugFlags.LOG_SAML_PROTOCOL) == DebugFlags.LOG_SAML_PROTOCOL)
         {
-            Log.Debug("SAML Response size: {size}B", requestStream.ContentLength);
+            Log.Debug("SAML Response size: {size}B", request.ContentLength);
         }
 
         Log.Information("LOGON-RECEIVED: {remoteIp}", remoteIp);
 
         ResponseType_Response response;
 
-        string? responseBody = requestStream.Form["SAMLResponse"].FirstOrDefault();
+        string? responseBody = request.Form["SAMLResponse"].FirstOrDefault();
         if (string.IsNullOrWhiteSpace(responseBody))
         {
             Log.Information("LOGON-REJECT: the request doesn't contain a SAMLReponse.");
@@ -145,7 +145,7 @@ internal class SamlLogon
             return null;
         }
 
-        string? sso = requestStream.Cookies["SSOFROM"];
+        string? sso = request.Cookies["SSOFROM"];
         var ssoFrom = string.IsNullOrEmpty(sso)
                 ? config.SsoStartPage
                 : sso;

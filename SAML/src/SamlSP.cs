@@ -23,10 +23,10 @@ internal class SamlSP
     /// </summary>
     internal string PrepareAuthnRedirectRequest(int idpIndex, bool wantSigned, bool debugSignInXml = false)
     {
-        var knownProtocols = new System.Xml.XmlDocument();
+        var doc = new System.Xml.XmlDocument();
         Log.Debug("Preparing AuthnRequest to IdP (index) {idpIndex}", idpIndex);
         var forceAuthn = config.IdpProfiles[idpIndex].Inner.ForceAuthn;
-        var msg = Msg.Generate(knownProtocols, config.AcsUrl.ToString(), config.EntityId.ToString(), idpIndex, forceAuthn);
+        var msg = Msg.Generate(doc, config.AcsUrl.ToString(), config.EntityId.ToString(), idpIndex, forceAuthn);
 
         if ((config.DEBUG_FLAGS & DebugFlags.LOG_SAML_PROTOCOL) == DebugFlags.LOG_SAML_PROTOCOL)
         {
@@ -53,10 +53,10 @@ internal class SamlSP
     /// </summary>
     internal (string, string?, string?) PrepareAuthnPostRequest(int idpIndex, bool wantSigned, bool signInXml)
     {
-        var knownProtocols = new System.Xml.XmlDocument();
+        var doc = new System.Xml.XmlDocument();
         Log.Debug("Preparing AuthnRequest to IdP (index) {idpIndex}", idpIndex);
         var forceAuthn = config.IdpProfiles[idpIndex].Inner.ForceAuthn;
-        var msg = Msg.Generate(knownProtocols, config.AcsUrl.ToString(), config.EntityId.ToString(), idpIndex, forceAuthn);
+        var msg = Msg.Generate(doc, config.AcsUrl.ToString(), config.EntityId.ToString(), idpIndex, forceAuthn);
 
         if ((config.DEBUG_FLAGS & DebugFlags.LOG_SAML_PROTOCOL) == DebugFlags.LOG_SAML_PROTOCOL)
         {
@@ -75,26 +75,26 @@ internal class SamlSP
     /// <summary>
     /// The page submits itself on load. The Continue button covers browsers without scripting.
     /// </summary>
-    internal static string PreparePostBinding(string serviceUrl, string encodedResponse)
+    internal static string PreparePostBinding(string serviceUrl, string encodedRequest)
     {
         return @$"<!DOCTYPE html>
 <html>
 <body onload=""document.forms[0].submit();"">
     <form id='saml' action='{serviceUrl}' method='post'>
-        <input type='hidden' name='SAMLRequest' value='{encodedResponse}' />
+        <input type='hidden' name='SAMLRequest' value='{encodedRequest}' />
         <input type=""submit"" value='Continue' />
     </form>
 </body>
 </html>";
     }
 
-    internal static string PreparePostBinding(string serviceUrl, string encodedResponse, string sigAlg, string signature)
+    internal static string PreparePostBinding(string serviceUrl, string encodedRequest, string sigAlg, string signature)
     {
         return @$"<!DOCTYPE html>
 <html>
 <body onload=""document.forms[0].submit();"">
     <form id='saml' action='{serviceUrl}' method='post'>
-        <input type='hidden' name='SAMLRequest' value='{encodedResponse}' />
+        <input type='hidden' name='SAMLRequest' value='{encodedRequest}' />
         <input type='hidden' name='SigAlg' value='{sigAlg}' />
         <input type='hidden' name='Signature' value='{signature}' />
         <input type=""submit"" value='Continue' />
