@@ -42,7 +42,7 @@ class SessionBroker(
         bool debug,
         bool strict
     ) {
-        var (token, email, nonce, _, validityDate, generation) = samlCookie;
+        var (token, email, idpIndex, _, validityDate, generation) = samlCookie;
 
         if (!debug) {
             bool valid = false;
@@ -66,9 +66,9 @@ class SessionBroker(
             Log.Information("LOGCK: Token expired {now} > {validity}", DateTimeOffset.Now, validityDate);
         }
 
-        if (sessionManager.hasLoggedOut(email, nonce)) {
+        if (sessionManager.HasLoggedOut(email, idpIndex)) {
             Log.Information("Logged out {email}.", email);
-            logoutService.FinishLogout(nonce, email);
+            logoutService.FinishLogout(idpIndex, email);
             AppendResetCookie(response.Cookies);
             response.StatusCode = StatusCodes.Status302Found;
             return;
@@ -110,8 +110,8 @@ class SessionBroker(
         await context.Response.WriteAsJsonAsync(new { redirect = info.Url });
     }
 
-    internal LogonInfo? HandleBrokerLogCheck(HttpContext context, bool isApi, out int statusCodes) {
-        statusCodes = StatusCodes.Status200OK;
+    internal LogonInfo? HandleBrokerLogCheck(HttpContext context, bool isApi, out int statusCode) {
+        statusCode = StatusCodes.Status200OK;
         var cookie_in = context.Request.Cookies;
         List<Cookie> cookie_out = [];
 
@@ -141,7 +141,7 @@ class SessionBroker(
                 Log.Information("{ex}", ex);
                 goto RESET_COOKIE;
             }
-            var (samlToken, email, sessionNonce, validityDate, ssoRenewDate, cookieGeneration) = samlCookie;
+            var (samlToken, email, idpIndex, validityDate, ssoRenewDate, cookieGeneration) = samlCookie;
             // Token expired
             if (DateTimeOffset.UtcNow > validityDate) {
                 Log.Information("BROKER-LOGCK-RESET: Session expired");
@@ -149,9 +149,9 @@ class SessionBroker(
             }
 
             // user has logged out
-            if (sessionManager.hasLoggedOut(email, sessionNonce)) {
+            if (sessionManager.HasLoggedOut(email, idpIndex)) {
                 Log.Information("BROKER-LOGCK-RESET: User logout - {email}", email);
-                logoutService.FinishLogout(sessionNonce, email);
+                logoutService.FinishLogout(idpIndex, email);
                 goto RESET_COOKIE;
             }
 
@@ -159,7 +159,7 @@ class SessionBroker(
             if (isApi) {
                 var q = context.Request.QueryString.Value;
                 if (string.IsNullOrEmpty(q) || HttpUtility.ParseQueryString(q)["ref"] is not { } r) {
-                    statusCodes = StatusCodes.Status400BadRequest;
+                    statusCode = StatusCodes.Status400BadRequest;
                     return null;
                 }
                 referrer = r;
@@ -180,13 +180,13 @@ class SessionBroker(
             AppendWithoutXY(urlBuilder, rest);
 
             if (!ssoClient.TryCheckLoginToken(samlToken, out var isLoginTokenValid)) {
-                statusCodes = StatusCodes.Status503ServiceUnavailable;
+                statusCode = StatusCodes.Status503ServiceUnavailable;
                 if (isApi) return null;
                 else goto SERVER_ERROR;
             } else if (!isLoginTokenValid) {
                 // Try Extend Session
                 if (!samlCookie.TryExtendSession(ssoClient, out samlToken, out ssoRenewDate)) {
-                    statusCodes = StatusCodes.Status503ServiceUnavailable;
+                    statusCode = StatusCodes.Status503ServiceUnavailable;
                     if (isApi) return null;
                     else goto SERVER_ERROR;
                 }

@@ -79,7 +79,7 @@ namespace SAML
             Log.Debug(PrintLogoutStore(this));
         }
 
-        public bool hasLoggedOut(string principalId, int idpIndex)
+        public bool HasLoggedOut(string principalId, int idpIndex)
         {
             // Any entry counts, whatever its age, until ResetLogoutState or the cleanup removes
             // it.
