@@ -129,10 +129,10 @@ internal partial class SamlCookie : Cookie
         return true;
     }
 
-    private void UpdateToken(string token, DateTimeOffset xValidUtil, int generation)
+    private void UpdateToken(string token, DateTimeOffset xValidUntil, int generation)
     {
         this.token = token;
-        this.xValidUntil = xValidUtil;
+        this.xValidUntil = xValidUntil;
         this.generation = generation;
 
         // Set cookie.
@@ -145,9 +145,9 @@ internal partial class SamlCookie : Cookie
     }
 
     // Encode all the stuff.
-    public static string Encode(string email, string token, string idp, long validUntil, long xValidUtil, int generation)
+    public static string Encode(string email, string token, string idp, long validUntil, long xValidUntil, int generation)
     {
-        var innerValue = LengthPrefixedEncoding.Encode($"{email}\n{token}\n{idp}\n{validUntil}\n{xValidUtil}\n{generation}");
+        var innerValue = LengthPrefixedEncoding.Encode($"{email}\n{token}\n{idp}\n{validUntil}\n{xValidUntil}\n{generation}");
         if (Log.IsEnabled(Serilog.Events.LogEventLevel.Debug))
         {
             Log.Debug("Encoded cookie for {email}.", email);

@@ -91,10 +91,10 @@ internal class LogoutService
 
     private void InitiateSpLogout(int idpIndex, string principal, out string encodedRequest)
     {
-        var request = PrepareLogoutRequset(idpIndex, principal);
+        var request = PrepareLogoutRequest(idpIndex, principal);
         // Signing happens during URL encoding here, in addition to any embedded XML signature
         // added while preparing the request.
-        encodedRequest = request.UrlEncode(SamlHttpMessageKind.SamlRequest, signingKey: _spCertificates.SigningKey, inflate: true);
+        encodedRequest = request.UrlEncode(SamlHttpMessageKind.SamlRequest, signingKey: _spCertificates.SigningKey, deflate: true);
         Log.Information("SP-LOGOUT-INITIATED: {user} {id}", principal, request.Id);
     }
 
@@ -103,7 +103,7 @@ internal class LogoutService
         _sessionManager.ResetLogoutState(principal, idpIndex);
     }
 
-    private Saml.LogoutRequestType_LogoutRequest PrepareLogoutRequset(int idpIndex, string principal)
+    private Saml.LogoutRequestType_LogoutRequest PrepareLogoutRequest(int idpIndex, string principal)
     {
         var doc = new XmlDocument();
         var request = new Saml.LogoutRequestType_LogoutRequest(doc)
@@ -214,7 +214,7 @@ internal class LogoutService
         return response.UrlEncode(
             SamlHttpMessageKind.SamlResponse,
             signingKey: _spCertificates.SigningKey,
-            inflate: true);
+            deflate: true);
     }
 
     private static string VerifyLogoutRequest(

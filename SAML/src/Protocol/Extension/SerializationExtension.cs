@@ -154,11 +154,11 @@ public static class SerializationExtension
     }
     
     /// <summary>
-    /// Builds a redirect-binding query: deflated unless inflate is false, base64 and URL-encoded
+    /// Builds a redirect-binding query: deflated unless deflate is false, base64 and URL-encoded
     /// message, then SigAlg and Signature when a key is given.
     /// </summary>
     internal static string UrlEncode<T>(this T obj, SamlHttpMessageKind? kind, 
-        AsymmetricAlgorithm? signingKey = null, bool inflate = true) where T: Signable
+        AsymmetricAlgorithm? signingKey = null, bool deflate = true) where T: Signable
     {
         ArgumentNullException.ThrowIfNull(obj);
 
@@ -171,7 +171,7 @@ public static class SerializationExtension
         }).Append('='); }
 
         var ms = new MemoryStream();
-        using (Stream deflateStream = inflate
+        using (Stream deflateStream = deflate
                 ? new DeflateStream(ms, CompressionMode.Compress)
                 : ms)
         using (var sw = new StreamWriter(deflateStream))
