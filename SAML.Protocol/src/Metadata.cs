@@ -89,7 +89,7 @@ internal class IdpSsoDescriptorType : SsoDescriptorType
 
     [XmlElement("SingleSignOnService")] internal EndpointType[] SingleSignOnServices { get; init; } = [];
 
-    [XmlElement("NameIDMappingService")] internal EndpointType[] NameIdMappingSerivces { get; init; } = [];
+    [XmlElement("NameIDMappingService")] internal EndpointType[] NameIdMappingServices { get; init; } = [];
 
     [XmlElement("AssertionIDRequestService")]
     internal EndpointType[] AssertionIdRequestServices { get; init; } = [];
@@ -113,7 +113,7 @@ internal class SpSsoDescriptorType : SsoDescriptorType
     /// Null leaves out all AssertionConsumerService elements.
     /// </summary>
     [XmlElement("AssertionConsumerService")]
-    internal IndexedEndpointType[]? AssertionConsumerSerivices { get; init; }
+    internal IndexedEndpointType[]? AssertionConsumerServices { get; init; }
 }
 
 internal class EndpointType

@@ -78,7 +78,7 @@ public class SpMetadata
                         Binding = method,
                         Location = profile.SpSloUrl
                     },
-                AssertionConsumerSerivices =
+                AssertionConsumerServices =
                 [
                     new Saml.IndexedEndpointType_AssertionConsumerService(doc)
                     {

@@ -52,7 +52,7 @@ public class IdpSsoDescriptorType_IDPSSODescriptor : SsoDescriptorType
     {
         // GetElementsByTagName searches all descendants, not only direct children. The query runs
         // lazily, so it reflects the document as it is at enumeration time.
-        get => Carrier_.GetElementsByTagName("SingleSignOnService", "urn:oasis:names:tc:SAML:2.0:metadata").OfType<XmlElement>().Select(element125 => element125 is XmlElement element ? new EndpointType_SingleSignOnService(element, out _) : throw new Seriously.Proxy.MissingProxyMemberException("Required element \"SingleSignOnService\" is missing!"));
+        get => Carrier_.GetElementsByTagName("SingleSignOnService", "urn:oasis:names:tc:SAML:2.0:metadata").OfType<XmlElement>().Select(node => node is XmlElement element ? new EndpointType_SingleSignOnService(element, out _) : throw new Seriously.Proxy.MissingProxyMemberException("Required element \"SingleSignOnService\" is missing!"));
         init
         {
             foreach (var item in value)
@@ -64,9 +64,9 @@ public class IdpSsoDescriptorType_IDPSSODescriptor : SsoDescriptorType
         }
     }
 
-    public IEnumerable<EndpointType_NameIDMappingSerivce> NameIdMappingSerivces
+    public IEnumerable<EndpointType_NameIDMappingService> NameIdMappingServices
     {
-        get => Carrier_.GetElementsByTagName("NameIDMappingService", "urn:oasis:names:tc:SAML:2.0:metadata").OfType<XmlElement>().Select(element128 => element128 is XmlElement element ? new EndpointType_NameIDMappingSerivce(element, out _) : throw new Seriously.Proxy.MissingProxyMemberException("Required element \"NameIDMappingService\" is missing!"));
+        get => Carrier_.GetElementsByTagName("NameIDMappingService", "urn:oasis:names:tc:SAML:2.0:metadata").OfType<XmlElement>().Select(node => node is XmlElement element ? new EndpointType_NameIDMappingService(element, out _) : throw new Seriously.Proxy.MissingProxyMemberException("Required element \"NameIDMappingService\" is missing!"));
         init
         {
             foreach (var item in value)
@@ -78,7 +78,7 @@ public class IdpSsoDescriptorType_IDPSSODescriptor : SsoDescriptorType
 
     public IEnumerable<EndpointType_AssertionIDRequestService> AssertionIdRequestServices
     {
-        get => Carrier_.GetElementsByTagName("AssertionIDRequestService", "urn:oasis:names:tc:SAML:2.0:metadata").OfType<XmlElement>().Select(element131 => element131 is XmlElement element ? new EndpointType_AssertionIDRequestService(element, out _) : throw new Seriously.Proxy.MissingProxyMemberException("Required element \"AssertionIDRequestService\" is missing!"));
+        get => Carrier_.GetElementsByTagName("AssertionIDRequestService", "urn:oasis:names:tc:SAML:2.0:metadata").OfType<XmlElement>().Select(node => node is XmlElement element ? new EndpointType_AssertionIDRequestService(element, out _) : throw new Seriously.Proxy.MissingProxyMemberException("Required element \"AssertionIDRequestService\" is missing!"));
         init
         {
             foreach (var item in value)
@@ -92,7 +92,7 @@ public class IdpSsoDescriptorType_IDPSSODescriptor : SsoDescriptorType
     {
         // Yields each element's text, including whitespace; an empty element yields an empty
         // string.
-        get => Carrier_.GetElementsByTagName("AttributeProfile", "urn:oasis:names:tc:SAML:2.0:metadata").OfType<XmlElement>().Select(element134 => element134 is XmlElement element ? element.InnerText : throw new Seriously.Proxy.MissingProxyMemberException("Required element \"AttributeProfile\" is missing!"));
+        get => Carrier_.GetElementsByTagName("AttributeProfile", "urn:oasis:names:tc:SAML:2.0:metadata").OfType<XmlElement>().Select(node => node is XmlElement element ? element.InnerText : throw new Seriously.Proxy.MissingProxyMemberException("Required element \"AttributeProfile\" is missing!"));
         init
         {
             foreach (var item in value)
@@ -110,7 +110,7 @@ public class IdpSsoDescriptorType_IDPSSODescriptor : SsoDescriptorType
     {
         // This matches saml:Attribute anywhere below this element, including attributes nested
         // inside other children.
-        get => Carrier_.GetElementsByTagName("Attribute", "urn:oasis:names:tc:SAML:2.0:assertion").OfType<XmlElement>().Select(element138 => element138 is XmlElement element ? new AttributeType_Attribute(element, out _) : throw new Seriously.Proxy.MissingProxyMemberException("Required element \"Attribute\" is missing!"));
+        get => Carrier_.GetElementsByTagName("Attribute", "urn:oasis:names:tc:SAML:2.0:assertion").OfType<XmlElement>().Select(node => node is XmlElement element ? new AttributeType_Attribute(element, out _) : throw new Seriously.Proxy.MissingProxyMemberException("Required element \"Attribute\" is missing!"));
         init
         {
             foreach (var item in value)

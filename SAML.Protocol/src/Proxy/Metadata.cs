@@ -209,7 +209,7 @@ public class SpSsoDescriptorType_SPSSODescriptor : SsoDescriptorType
     /// <summary>
     /// Indexed endpoints that receive the assertions issued to this service provider.
     /// </summary>
-    public IEnumerable<IndexedEndpointType_AssertionConsumerService>? AssertionConsumerSerivices
+    public IEnumerable<IndexedEndpointType_AssertionConsumerService>? AssertionConsumerServices
     {
         // GetElementsByTagName searches every descendant, not just direct children, and the query
         // runs again on each enumeration.

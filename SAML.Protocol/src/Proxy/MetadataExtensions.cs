@@ -50,7 +50,7 @@ public class SsoDescriptorType : RoleDescriptorType
               .GetElementsByTagName(localName: "SingleLogoutService", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata")
                .OfType<XmlElement>()
                .Select(element => element?.Let(it => new EndpointType_SingleLogoutService(it, witness: out _)) ?? throw new MissingProxyMemberException(message: "Required element \"SingleLogoutService\" is missing!"));
-        // Unlike AssertionConsumerSerivices, a null sequence here throws instead of adding
+        // Unlike AssertionConsumerServices, a null sequence here throws instead of adding
         // nothing.
         init
         {
@@ -369,7 +369,7 @@ public class EndpointType_SingleSignOnService : EndpointType
 
 /// <summary>
 /// <para>
-/// Representation of SAML 2.0 "EndpointType_NameIDMappingSerivce" element.
+/// Representation of SAML 2.0 "EndpointType_NameIDMappingService" element.
 /// </para>
 ///
 /// <para>
@@ -379,28 +379,28 @@ public class EndpointType_SingleSignOnService : EndpointType
 /// <remarks>
 /// See <a href="http://docs.oasis-open.org/security/saml/v2.0/saml-metadata-2.0-os.pdf">SAML 2.0 Metadata Specification</a>, Section 2.4.4.3
 /// </remarks>
-public class EndpointType_NameIDMappingSerivce : EndpointType
+public class EndpointType_NameIDMappingService : EndpointType
 {
     /// <summary>
     /// Returns null when the document has no root element.
     /// </summary>
-    public static EndpointType_NameIDMappingSerivce? Deserialize(XmlReader reader)
+    public static EndpointType_NameIDMappingService? Deserialize(XmlReader reader)
     {
         var doc = new XmlDocument { PreserveWhitespace = true };
         doc.Load(reader);
 
-        return doc.DocumentElement?.Let(it => new EndpointType_NameIDMappingSerivce(it, witness: out _));
+        return doc.DocumentElement?.Let(it => new EndpointType_NameIDMappingService(it, witness: out _));
     }
 
-    protected EndpointType_NameIDMappingSerivce(XmlElement carrier) : base(carrier) { }
+    protected EndpointType_NameIDMappingService(XmlElement carrier) : base(carrier) { }
 
     [SetsRequiredMembers]
-    internal EndpointType_NameIDMappingSerivce(XmlElement carrier, out object? witness) : this(carrier) => witness = null;
+    internal EndpointType_NameIDMappingService(XmlElement carrier, out object? witness) : this(carrier) => witness = null;
 
     /// <summary>
     /// Instantiates a new instance of this type that is bound to the created XML element.
     /// </summary>
-    public EndpointType_NameIDMappingSerivce(XmlDocument doc) : base(doc, doc.CreateElement(prefix: "md", localName: "NameIDMappingService", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata"))
+    public EndpointType_NameIDMappingService(XmlDocument doc) : base(doc, doc.CreateElement(prefix: "md", localName: "NameIDMappingService", namespaceURI: "urn:oasis:names:tc:SAML:2.0:metadata"))
     { }
 }
 

@@ -35,14 +35,14 @@ public class Signable : Seriously.Proxy.Proxy
         get => Carrier_["Signature", "http://www.w3.org/2000/09/xmldsig#"];
         // Assigning null does nothing, so it leaves any existing signature in place rather than
         // removing it.
-        set => value?.Also(it142 =>
+        set => value?.Also(it =>
         {
             // Only the first matching child is removed, so at most one earlier signature is
             // replaced.
             if (Carrier_["Signature", "http://www.w3.org/2000/09/xmldsig#"] is XmlElement element) Carrier_.RemoveChild(element);
             // A deep import copies the signature into this document, so it may come from another
             // one.
-            var node = Carrier_.OwnerDocument.ImportNode(it142, true);
+            var node = Carrier_.OwnerDocument.ImportNode(it, true);
             Carrier_.AppendChild(node);
         });
     }
