@@ -9,7 +9,7 @@ namespace SAML
     using Serilog;
     using static System.Web.HttpUtility;
 
-    using ResultType = Protocol.Proxy.Idp_EntityDescriptorType_EntityDescriptor;
+    using IdpMetadata = Protocol.Proxy.Idp_EntityDescriptorType_EntityDescriptor;
 
     /// <summary>
     /// Settings checked and resolved from a RawSamlConfig. The absolute URLs are built once in the
@@ -61,7 +61,7 @@ namespace SAML
             using (var loader = new IdpLoader(DEBUG_FLAGS))
             {
                 List<IdpProfile> profiles = new();
-                HashSet<string> IdpIds = new();
+                HashSet<string> idpIds = new();
 
                 // IdpProfiles keeps only enabled profiles. A profile's index there can differ from
                 // its position in the config file.
@@ -80,7 +80,7 @@ namespace SAML
                         }
 
                         // Check that all IDP profiles have unique ids
-                        if (!IdpIds.Add(rawProfile.Id))
+                        if (!idpIds.Add(rawProfile.Id))
                         {
                             // The HashSet uses the default string comparer, so Ids that differ
                             // only in letter case count as distinct.
@@ -88,7 +88,7 @@ namespace SAML
                             return false;
                         }
 
-                        ResultType? metadata;
+                        IdpMetadata? metadata;
 
                         // Load metadata from file or URL:
                         metadata = loader.LoadMetadata(

@@ -10,7 +10,7 @@ namespace SAML
     /// </summary>
     public class SsoUser
     {
-        private static readonly byte[] key = InitializeSecretKey();
+        private static readonly byte[] legacyKey = InitializeSecretKey();
         private static readonly string keyFile = Path.Combine(DataDir, "SsoUser.key");
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace SAML
             // Read IV from the file (needed for decryption)
             fileStream.ReadExactly(iv.AsSpan());
 
-            using var cryptoStream = new CryptoStream(fileStream, aes.CreateDecryptor(legacy ? key : SecretKey(), iv), CryptoStreamMode.Read);
+            using var cryptoStream = new CryptoStream(fileStream, aes.CreateDecryptor(legacy ? legacyKey : SecretKey(), iv), CryptoStreamMode.Read);
             using var reader = new StreamReader(cryptoStream);
 
             // A JSON null becomes a JsonException. A wrong key or damaged file also throws, and

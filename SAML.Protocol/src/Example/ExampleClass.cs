@@ -21,7 +21,7 @@ internal class ExampleClass
     /// after the static constructor has run. ShowInfo prints whatever the field holds at the time
     /// of the call.
     /// </summary>
-    internal static string something;
+    internal static string report;
 
 
     /// <summary>
@@ -32,7 +32,7 @@ internal class ExampleClass
     /// </summary>
     static ExampleClass()
     {
-        something =
+        report =
 "*********************************************************************************\r\n" +
 "ResponseType\r\n" +
 "ResponseType : SAML.Protocol.StatusResponseType\r\n" +
@@ -766,6 +766,6 @@ internal class ExampleClass
         // ends with an empty line. On systems where NewLine is "\n", that last break differs from
         // the "\r\n" endings inside the text, which are written unchanged. If other code has set
         // the field to null, WriteLine writes only a line break.
-        Console.WriteLine(something);
+        Console.WriteLine(report);
     }
 }
