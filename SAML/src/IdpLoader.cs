@@ -25,10 +25,9 @@ sealed class IdpLoader : IDisposable {
             // which makes .NET fail to establish the HTTPS connection.
             CheckCertificateRevocationList = false,
         };
-        HttpClient client = new HttpClient(handler) {
+        client = new HttpClient(handler) {
             Timeout = new TimeSpan(0, 0, httpClientSecondTimeout)
         };
-        this.client = client;
     }
 
     public Idp_EntityDescriptorType_EntityDescriptor? LoadMetadata(string metadataUrl, bool trust) {

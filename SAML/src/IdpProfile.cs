@@ -49,7 +49,7 @@ class IdpProfile
         // Configured value wins; the metadata flag is used only when the config leaves it null.
         WantAuthnRequestsSigned = raw.WantAuthnRequestsSigned ?? entity.IdpSsoDescriptor.WantAuthnRequestsSigned;
 
-        string? post = null, redirect = null, service_url = null;
+        string? post = null, redirect = null;
         Log.Debug("{slo}", entity.IdpSsoDescriptor.Carrier_.OuterXml);
         // If several services share a binding, the last one listed wins; unknown bindings are
         // ignored.

@@ -116,13 +116,12 @@ internal class LogoutService
 
         // The proxy's carrier element must be attached to the document before signing, because the
         // signature is computed over the element in its document.
-        Seriously.Proxy.Proxy requestProxy = request; // low-level manipulation proxy
-        doc.AppendChild(requestProxy.Carrier_);
+        doc.AppendChild(request.Carrier_);
 
         var signature = request.GetSignatureElement(_spCertificates.SigningKey);
         if (signature is not null)
         {
-            var carrier = requestProxy.Carrier_;
+            var carrier = request.Carrier_;
             // The signature goes directly after the first child, which is normally Issuer,
             // matching the SAML schema order for a signed request.
             carrier.InsertAfter(signature, carrier.FirstChild);
@@ -265,8 +264,7 @@ internal class LogoutService
             }
         };
 
-        Seriously.Proxy.Proxy responseProxy = response; // low-level manipulation proxy
-        doc.AppendChild(responseProxy.Carrier_);
+        doc.AppendChild(response.Carrier_);
 
         return response;
     }

@@ -221,8 +221,7 @@ namespace SAML
                     {
                         // Invariant culture makes the parse independent of the server locale.
                         // Non-numeric or out-of-range text throws.
-                        var localPort = Convert.ToInt32(spl[1], CultureInfo.InvariantCulture);
-                        LocalPort = localPort;
+                        LocalPort = Convert.ToInt32(spl[1], CultureInfo.InvariantCulture);
                     }
                     catch (Exception e)
                     {
@@ -278,8 +277,8 @@ namespace SAML
             var resp = new Dictionary<string, object>
                 {
                     { "@Comment", "Please use the following information to complete the setup at your IdP." },
-                    { "SSO/ACS Url", conf.AcsUrl.ToString() },
-                    { "EntityID/Metadata Url", conf.SpMetadataUri.ToString() },
+                    { "SSO/ACS Url", conf.AcsUrl },
+                    { "EntityID/Metadata Url", conf.SpMetadataUri },
                     { "Profiles", conf.IdpProfiles
                                     .Where(profile => profile.Enabled)
                                     .Select(profile =>

@@ -153,9 +153,8 @@ internal class SamlLogon
         var url = string.Format("{0}?{3}&X={1}&Y={2}", config.WaUri.ToString(), token, HttpUtility.UrlEncode(userEmail), ssoFrom);
 
 
-        int sessionTimeout = config.SessionTimeout;
         DateTimeOffset validUntil = notOnOrAfter == null
-                ? DateTimeOffset.UtcNow.AddMinutes(sessionTimeout)
+                ? DateTimeOffset.UtcNow.AddMinutes(config.SessionTimeout)
                 : new(notOnOrAfter.Value);
 
         // Parse cookies and forge a new session.

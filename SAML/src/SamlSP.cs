@@ -26,7 +26,7 @@ internal class SamlSP
         var doc = new System.Xml.XmlDocument();
         Log.Debug("Preparing AuthnRequest to IdP (index) {idpIndex}", idpIndex);
         var forceAuthn = config.IdpProfiles[idpIndex].Inner.ForceAuthn;
-        var msg = Msg.Generate(doc, config.AcsUrl.ToString(), config.EntityId.ToString(), idpIndex, forceAuthn);
+        var msg = Msg.Generate(doc, config.AcsUrl, config.EntityId, idpIndex, forceAuthn);
 
         if ((config.DEBUG_FLAGS & DebugFlags.LOG_SAML_PROTOCOL) == DebugFlags.LOG_SAML_PROTOCOL)
         {
@@ -56,7 +56,7 @@ internal class SamlSP
         var doc = new System.Xml.XmlDocument();
         Log.Debug("Preparing AuthnRequest to IdP (index) {idpIndex}", idpIndex);
         var forceAuthn = config.IdpProfiles[idpIndex].Inner.ForceAuthn;
-        var msg = Msg.Generate(doc, config.AcsUrl.ToString(), config.EntityId.ToString(), idpIndex, forceAuthn);
+        var msg = Msg.Generate(doc, config.AcsUrl, config.EntityId, idpIndex, forceAuthn);
 
         if ((config.DEBUG_FLAGS & DebugFlags.LOG_SAML_PROTOCOL) == DebugFlags.LOG_SAML_PROTOCOL)
         {

@@ -214,11 +214,9 @@ class SessionBroker(
         return new LogonInfo(conf.WaLogonUrl, cookie_out);
 
     RESET_COOKIE:
-        var url = conf.WaLogonUrl;
-        var cookie_reset = new Cookie("SAMLTOKEN", "RESET", null);
-        cookie_out.Add(cookie_reset);
+        cookie_out.Add(new Cookie("SAMLTOKEN", "RESET", null));
         cookie_out.Add(new Cookie("SSOLOGIN", "0", null));
-        return new LogonInfo(url, cookie_out);
+        return new LogonInfo(conf.WaLogonUrl, cookie_out);
     }
 
     internal static void AppendWithoutXY(StringBuilder urlBuilder, string rest) {

@@ -26,7 +26,7 @@ namespace SAML
 
             // Runs every 48 hours and removes entries older than 48 hours, so an entry can last
             // nearly 96 hours before it is removed.
-            cleanupTimer = new System.Timers.Timer(new TimeSpan(48, 0, 0))
+            cleanupTimer = new System.Timers.Timer(TimeSpan.FromHours(logoutTimeout))
             {
                 AutoReset = true,
                 Enabled = true,
@@ -74,8 +74,7 @@ namespace SAML
 
         public void ResetLogoutState(string principalId, int idpIndex)
         {
-            DateTime dt;
-            logoutStore[idpIndex].TryRemove(principalId, out dt);
+            logoutStore[idpIndex].TryRemove(principalId, out _);
             Log.Debug(PrintLogoutStore(this));
         }
 

@@ -59,7 +59,7 @@ public class SpMetadata
         var entityDescriptor = new Saml.SpSso_EntityDescriptorType_EntityDescriptor(doc)
         {
             ValidUntil = idpVerificationCert.NotAfter,
-            EntityId = _conf.EntityId.ToString(),
+            EntityId = _conf.EntityId,
             SpSsoDescriptor = new Saml.SpSsoDescriptorType_SPSSODescriptor(doc)
             {
                 KeyDescriptors =
@@ -83,7 +83,7 @@ public class SpMetadata
                     new Saml.IndexedEndpointType_AssertionConsumerService(doc)
                     {
                         Binding = "urn:oasis:names:tc:SAML:2.0:bindings:HTTP-POST",
-                        Location = _conf.AcsUrl.ToString(),
+                        Location = _conf.AcsUrl,
                         Index = 0
                     },
                 ]

@@ -19,7 +19,7 @@ public static class StatusResponseTypeExtension
                 "The request may not originate from this application.");
         }
 
-        idpIndex = (int)idpIndexOrNull!;
+        idpIndex = idpIndexOrNull.Value;
         // VerifyId does not bound the index, so a foreign prefix character is rejected here.
         if (idpIndex < 0 || idpIndex >= profiles.Count)
         {
