@@ -7,7 +7,7 @@ using Tcpgui;
 
 namespace SAML.Tests;
 
-/// <summary>Jobs 8 and 9: the session check and the broker, with a cookie from a real sign-on.</summary>
+/// <summary>The session check and the broker, with a cookie from a real sign-on.</summary>
 [Collection("deployment")]
 public class BrokerTests(Deployment d)
 {

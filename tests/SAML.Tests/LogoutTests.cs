@@ -5,7 +5,7 @@ using IdP;
 
 namespace SAML.Tests;
 
-/// <summary>Jobs 10 and 11: SP logout and the IdP's logout messages, after a real sign-on.</summary>
+/// <summary>SP logout and the IdP's logout messages, after a real sign-on.</summary>
 [Collection("deployment")]
 public class LogoutTests(Deployment d)
 {

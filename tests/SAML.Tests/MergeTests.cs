@@ -3,7 +3,7 @@ using Tcpgui;
 
 namespace SAML.Tests;
 
-/// <summary>Job 5: setup through the merge file at start, against the TCPGUI stand-in.</summary>
+/// <summary>Setup through the merge file at start, against the TCPGUI stand-in.</summary>
 public class MergeTests : IDisposable
 {
     const string Postmaster = "postmaster@lists.example";

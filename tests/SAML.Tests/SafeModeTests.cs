@@ -6,7 +6,7 @@ using IdP;
 
 namespace SAML.Tests;
 
-/// <summary>Jobs 1-4 with no SSO user: the service runs in safe mode.</summary>
+/// <summary>The start, /build, /setup and the metadata with no SSO user: the service runs in safe mode.</summary>
 public class SafeModeTests
 {
     [Fact]

@@ -10,7 +10,7 @@ using IdP;
 
 namespace SAML.Tests;
 
-/// <summary>Jobs 6 and 7: SP-initiated sign-on and the assertion consumer.</summary>
+/// <summary>SP-initiated sign-on and the assertion consumer.</summary>
 [Collection("deployment")]
 public class SignOnTests(Deployment d)
 {
