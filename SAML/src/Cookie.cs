@@ -188,26 +188,26 @@ internal partial class SamlCookie : Cookie
         var valStart = cookieVal.IndexOf('-', StringComparison.Ordinal) + 1;
         var cipherText = cookieVal[valStart..];
 
-        string cookieVal_;
+        string decryptedValue;
         // Decrypt; a short or changed cookie throws.
         var sealedBytes = Convert.FromBase64String(cipherText);
         var plain = new byte[sealedBytes.Length - nonceSize - tagSize];
         using (var gcm = new AesGcm(key, tagSize))
         {
             gcm.Decrypt(sealedBytes.AsSpan(0, nonceSize), sealedBytes.AsSpan(nonceSize + tagSize), sealedBytes.AsSpan(nonceSize, tagSize), plain);
-            cookieVal_ = System.Text.Encoding.UTF8.GetString(plain);
+            decryptedValue = System.Text.Encoding.UTF8.GetString(plain);
         }
 
-        if (!cookieVal_.StartsWith(innerId + "-", StringComparison.Ordinal))
+        if (!decryptedValue.StartsWith(innerId + "-", StringComparison.Ordinal))
         {
             return false;
         }
 
         try
         {
-            cookieVal_ = cookieVal_[(innerId.Length + 1)..];
+            decryptedValue = decryptedValue[(innerId.Length + 1)..];
 
-            var fields = LengthPrefixedEncoding.Decode(cookieVal_);
+            var fields = LengthPrefixedEncoding.Decode(decryptedValue);
             Log.Debug("Decoded cookie: {email} {idp} {validUntil} {xvalidUntil} {gen}",
                 fields[0], fields[2], fields[3], fields[4], fields[5]);
 

@@ -65,8 +65,8 @@ internal class LogonInitiator(int idpIndex, IdpProfile profile, SamlConfig conf)
     {
         SetStartPage(context);
 
-        var gotoUrl = sp.PrepareAuthnRedirectRequest(idpIndex, wantSigned, false);
-        var logonUrl = serviceUrl.AddEncodedQueryParams(gotoUrl);
+        var encodedRequest = sp.PrepareAuthnRedirectRequest(idpIndex, wantSigned, false);
+        var logonUrl = serviceUrl.AddEncodedQueryParams(encodedRequest);
         context.Response.Redirect(logonUrl);
     }
 

@@ -52,10 +52,10 @@ namespace SAML
         public bool NoSyscfgSet { get; set; } = false;
         public DebugFlags DEBUG_FLAGS { get; set; }
 
+        public bool MergeUpdateBodyLoginCaptcha { get; set; } = false;
         /// <summary>
         /// Unknown keys are collected here instead of rejected, so LoadFrom can warn about them.
         /// </summary>
-        public bool MergeUpdateBodyLoginCaptcha { get; set; } = false;
         // Provides a place to hold extra data not recognized.
         [JsonExtensionData]
         public Dictionary<string, JsonElement>? ExtensionData { get; set; }
